@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class sc_PersistentObject : MonoBehaviour {
+	
+	// Use this for initialization
+	void Start () {
+		DontDestroyOnLoad(gameObject);
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}
