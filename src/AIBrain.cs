@@ -50,7 +50,7 @@ public class AIBrain {
 			// delay is drawn.
 			if (moveDelay <= 0) {
               switch(gameReferee.gameType) {
-                  case sc_GameReferee.GameTypes.Standard:
+                  case sc_GameReferee.GameType.Local:
             		// if I'm playing in a Standard Game Mode
             		switch (gameReferee.handPhase) {
             			case sc_GameReferee.HandPhases.WaitingBet:
@@ -115,7 +115,7 @@ public class AIBrain {
             			break;
             			case sc_GameReferee.HandPhases.HitStand:
             				// Only move when no move is pending, so one decision is made per turn.
-            				if (owner_.lastMove == Player.Moves.None) {
+            				if (owner_.lastMove == Player.Moves.Null) {
 								// Call AI function to make his moves
 								owner_.SetMove(CalculateNextMove(owner_.isDealer));
 							}
@@ -173,7 +173,7 @@ public class AIBrain {
                         }
             			owner_.confirmedBet = true;
             		} else {
-                        if (owner_.lastMove == Player.Moves.None) {
+                        if (owner_.lastMove == Player.Moves.Null) {
 							// Call AI function to make his moves
 							owner_.SetMove(CalculateNextMove(owner_.isDealer));
 						}

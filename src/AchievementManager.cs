@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Daltebex;
-using App42.Social.Net.Operations;
 using UnityEngine;
 using IO = System.IO;
 using Extensions = Daltebex.Extensions;

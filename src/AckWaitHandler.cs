@@ -14,4 +14,8 @@ public class AckWaitHandler
         for (int i = 0; i < acknowledged.Length; i++)
             acknowledged[i] = false;
     }
+
+    public AckWaitHandler(System.Guid messageGuid) : this(new List<System.Guid> { messageGuid })
+    {
+    }
 }

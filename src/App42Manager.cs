@@ -791,7 +791,7 @@ public class App42Manager : BetterMonoBehaviour<App42Manager> {
 			}
 		}
 	}
-	public static void SendScore (string leaderboardName, int score, System.Action<bool> callback, bool force = false, bool isFinalScore = false, string username = "") {
+	public static void SendScore (string leaderboardName, int score, System.Action<bool> callback = null, bool force = false, bool isFinalScore = false, string username = "") {
 		int scoreToSend = score;
         if (!HaveToResetScore(leaderboardName)) {
 			if (score <= 0 && !force) {if (callback != null) {callback(false);} return;}

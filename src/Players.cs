@@ -55,7 +55,7 @@ public class Player {
 	public bool isDealer;
 	public bool isMaster;
 
-    public void PlaceBet(Rules.BetValues betValue, sc_ChipsManager chipManager, float chipsDelay)
+    public void PlaceBet(Rules.BetValues betValue, sc_ChipsManager chipManager, float chipsDelay = 0f)
     {
         PlaceBet(betValue, chipManager, chipsDelay, false);
     }

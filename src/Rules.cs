@@ -165,7 +165,7 @@ public static class Rules {
     /// </summary>
     /// <param name="betValue"></param>
     /// <returns></returns>
-    public static int GetBetValue(BetValues betValue, Player player) {
+    public static int GetBetValue(BetValues betValue, Player player = null) {
         switch (betValue) {
 			case BetValues.Min:
 				return betValues[0];

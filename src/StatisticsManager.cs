@@ -441,7 +441,7 @@ public class StatisticsManager : BetterMonoBehaviour<StatisticsManager>
 		if (gameReferee.numberOfGames == 0)
 			MyStatistics.TotalGames++;
 
-		if (gameReferee.gameType == sc_GameReferee.GameType.Single)
+		if (gameReferee.gameType == sc_GameReferee.GameType.Local)
 		{
 			if (Players.startingPlayers == 2)
 			{
@@ -620,7 +620,7 @@ public class StatisticsManager : BetterMonoBehaviour<StatisticsManager>
 			MyStatistics.SetteEMezzoReali++;
 		}
 		
-		if (gameReferee.gameType == sc_GameReferee.GameType.Single || gameReferee.gameType == sc_GameReferee.GameType.Online)
+		if (gameReferee.gameType == sc_GameReferee.GameType.Local || gameReferee.gameType == sc_GameReferee.GameType.Online)
 		{
 			// The stored credit is the starting credit plus the player's current money. With no
 			// StartingCredit saved and money at 350, it stores 10350.

@@ -480,7 +480,7 @@ public class UIManager : BetterMonoBehaviour<UIManager> {
 		// Walks two levels up from the slider, so the start buttons must sit in that ancestor's
 		// subtree.
 		foreach(sc_Button_StartGame but in UIProgressBar.current.transform.parent.transform.parent.GetComponentsInChildren<sc_Button_StartGame>()) {
-			but.playerNumbers = newValue == 2 ? sc_RoomSetup.PlayersNumber.Two_Players : sc_RoomSetup.PlayersNumber.Four_Players;
+			but.playerNumbers = newValue == 2 ? sc_RoomSetup.PlayersNumber.Two : sc_RoomSetup.PlayersNumber.Four;
 		}
 	}
 
@@ -844,7 +844,7 @@ public class UIManager : BetterMonoBehaviour<UIManager> {
 	public void RefuseInvite() {
 		// Refuses the invite at the head of the queue, which is the one being shown.
 		if(AppWarpManager.InvitesQueue.Count > 0) {
-			AppWarpManager.RefuseInvite(AppWarpManager.InvitesQueue[0]);
+			AppWarpManager.RefuseInvite(AppWarpManager.InvitesQueue[0], true);
 		}
 		HideInvitePopup();
 	}
@@ -1848,3 +1848,5 @@ public class UIManager : BetterMonoBehaviour<UIManager> {
 	}
     #endregion
 }
+
+public enum Page { MainMenu, Game, Table, Introduction }

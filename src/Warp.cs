@@ -398,7 +398,7 @@ com.shephertz.app42.gaming.multiplayer.client.listener.TurnBasedRoomListener
         switch (msgData.type)
         {
             case Move.Type.INITIALIZE:
-                if (GameRefereeHelper.instance == null || GameRefereeHelper.instance.currentPhase != GamePhase.GameStarting)
+                if (GameRefereeHelper.instance == null || GameRefereeHelper.instance.currentPhase != sc_GameReferee.GamePhases.InitialSetup)
                     return false;
                 break;
         }

@@ -21,7 +21,7 @@ public class sc_Button_BuyCredit : MonoBehaviour {
     /// On a button click, invoke the IAP manager to buy
     /// </summary>
     void OnClick() {
-        if (purchaseManager.store == InAppPurchaseManager.Stores.Google) {
+        if (purchaseManager.store == InAppPurchaseManager.Stores.GooglePlayAppStoreCombo) {
             //Invoke the buy with id in operation
             string sku = InAppPurchaseManager.androidSkus[productIndex];
             IAP.purchaseConsumableProduct(sku,

@@ -83,7 +83,7 @@ public class sc_CardPool : MonoBehaviour {
     /// <param name="animate">If <c>true</c> the card movement to the final position has to be animated.</param>
     /// <param name="flipCard">If <c>true</c> the card will be flipped.</param>
     /// <param name="delay">Delay in seconds to wait before starting the movement.</param>
-    public void AddCard(sc_Card card, bool animate, bool flipCard, float delay, float speedMultiplier = 1)
+    public void AddCard(sc_Card card, bool animate, bool flipCard, float delay = 0f, float speedMultiplier = 1)
     {
         if (animate)
         {
@@ -236,7 +236,7 @@ public class sc_CardPool : MonoBehaviour {
             case StackType.MainAndOthers:
                 if (cardCount == 0)
                 {
-                    if (screenResManager.currentMode == sc_ScreenResManager.DeviceMode.Portrait)
+                    if (screenResManager.currentMode == sc_ScreenResManager.ScreenMode.Portrait)
                         return new Vector3(mainAndOthers_MainCardOffset_portrait.x * card_width / sc_Deck.resetScale.x,
                                   mainAndOthers_MainCardOffset_portrait.y * card_height / sc_Deck.resetScale.y,
                                   0);       // X - we multiply the target offset by the card width, dividing it by the scaling factor of the card, as if we put a scaled deck prefab it wont scale the 2nd card to fit the offset

@@ -37,7 +37,7 @@ public class sc_GUI_FichesBar : MonoBehaviour
 						//Is playing and waiting bet
 						if (gameReferee.currentPhase == sc_GameReferee.GamePhases.Playing && gameReferee.handPhase == sc_GameReferee.HandPhases.WaitingBet)
 								//Is a local player
-								if (Players.GetCurrentPlayerSeat ().currentPlayer.playerType == Player.PlayerType.Local || Players.GetCurrentPlayerSeat ().currentPlayer.playerType == Player.PlayerType.LocalDebug) {
+								if (Players.GetCurrentPlayerSeat ().currentPlayer.playerType == Player.PlayerType.LocalHuman || Players.GetCurrentPlayerSeat ().currentPlayer.playerType == Player.PlayerType.LocalDebug) {
 										if (!Players.current.isDealer) {
 												show_fiches = true;
 										}
@@ -47,7 +47,7 @@ public class sc_GUI_FichesBar : MonoBehaviour
 						// confirmed it.
 						if (gameReferee.currentPhase == sc_GameReferee.GamePhases.Playing) {
 								if (Players.current.currentBet == 0 || !Players.current.confirmedBet)
-										if (Players.GetCurrentPlayerSeat ().currentPlayer.playerType == Player.PlayerType.Local || Players.GetCurrentPlayerSeat ().currentPlayer.playerType == Player.PlayerType.LocalDebug) {
+										if (Players.GetCurrentPlayerSeat ().currentPlayer.playerType == Player.PlayerType.LocalHuman || Players.GetCurrentPlayerSeat ().currentPlayer.playerType == Player.PlayerType.LocalDebug) {
 												if (!Players.current.isDealer) {
 														show_fiches = true;
 												}

@@ -35,9 +35,9 @@ public class sc_GUI_PlayControls : MonoBehaviour {
 
 		// Single player and Bluetooth games go by the hand phase; any other game type needs the
 		// playing phase, a confirmed bet or the dealer role, and no move already sent.
-		if(gameReferee.gameType == sc_GameReferee.GameType.SinglePlayer || gameReferee.gameType == sc_GameReferee.GameType.BlueTooth) {
+		if(gameReferee.gameType == sc_GameReferee.GameType.Local || gameReferee.gameType == sc_GameReferee.GameType.BlueTooth) {
 			if(gameReferee.handPhase == sc_GameReferee.HandPhases.HitStand || gameReferee.handPhase == sc_GameReferee.HandPhases.ExecutingMove) {
-				if(Players.GetCurrentPlayerSeat().currentPlayer.playerType == Player.PlayerType.Local || Players.GetCurrentPlayerSeat().currentPlayer.playerType == Player.PlayerType.LocalDebug) {
+				if(Players.GetCurrentPlayerSeat().currentPlayer.playerType == Player.PlayerType.LocalHuman || Players.GetCurrentPlayerSeat().currentPlayer.playerType == Player.PlayerType.LocalDebug) {
 					activeCondition = true;
 				}
 			}
@@ -46,7 +46,7 @@ public class sc_GUI_PlayControls : MonoBehaviour {
 			if(gameReferee.currentPhase == sc_GameReferee.GamePhases.Playing) {
 				if(Players.current.confirmedBet || Players.current.isDealer) {
 					if(!gameReferee.onlineChecks_moveSent) {
-						if(Players.GetCurrentPlayerSeat().currentPlayer.playerType == Player.PlayerType.Local || Players.GetCurrentPlayerSeat().currentPlayer.playerType == Player.PlayerType.LocalDebug) {
+						if(Players.GetCurrentPlayerSeat().currentPlayer.playerType == Player.PlayerType.LocalHuman || Players.GetCurrentPlayerSeat().currentPlayer.playerType == Player.PlayerType.LocalDebug) {
 							activeCondition = true;
 						}
 					}
@@ -70,7 +70,7 @@ public class sc_GUI_PlayControls : MonoBehaviour {
 			// Positions are reapplied every frame, so a change of orientation or handedness takes
 			// effect at once.
 			if(screenResManager.currentMode == sc_ScreenResManager.ScreenMode.Portrait) {
-                if(Options.handMode == sc_GameReferee.HandMode.RightHanded) {
+                if(Options.handMode == Options.HandMode.RightHanded) {
 					button_Hit.gameObject.transform.localPosition = position_Hit_Portrait_RightHanded;
 					button_Stand.gameObject.transform.localPosition = position_Stand_Portrait_RightHanded;						
 				}
@@ -80,7 +80,7 @@ public class sc_GUI_PlayControls : MonoBehaviour {
 				}
 			}
 			else {
-                if(Options.handMode == sc_GameReferee.HandMode.RightHanded) {
+                if(Options.handMode == Options.HandMode.RightHanded) {
 					button_Hit.gameObject.transform.localPosition = position_Hit_Landscape_RightHanded;
 					button_Stand.gameObject.transform.localPosition = position_Stand_Landscape_RightHanded;						
 				}

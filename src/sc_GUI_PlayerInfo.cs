@@ -156,7 +156,7 @@ public class sc_GUI_PlayerInfo : MonoBehaviour {
 			// The outcome text and sound are set once, when the outcome label first turns on;
 			// after that the label only stays up or is cleared.
 			if(label_handOutcome.gameObject.activeSelf == false) {	
-				if(player.lastOutcome != Player.HandOutcome.Unknown) {	
+				if(player.lastOutcome != Player.HandOutcome.Null) {	
 					label_handOutcome.gameObject.SetActive(true);	
 					label_handValue_setteEMezzo.gameObject.SetActive(false);
 					label_handValue_setteEMezzo.transform.Find("icon_star").gameObject.SetActive(false);
@@ -166,7 +166,7 @@ public class sc_GUI_PlayerInfo : MonoBehaviour {
 					case Player.HandOutcome.Won:
 						label_handOutcome.text = "Vinto!";
 						label_handOutcome.color = Color.green;
-						if(player.playerType == Player.PlayerType.Local) {
+						if(player.playerType == Player.PlayerType.LocalHuman) {
 							audioSource.clip = audio_won;
 							if(Options.audio_soundFX) {
 								audioSource.Play();
@@ -191,7 +191,7 @@ public class sc_GUI_PlayerInfo : MonoBehaviour {
 				}
 			}
 			else {
-				if(player.lastOutcome != Player.HandOutcome.Unknown) {
+				if(player.lastOutcome != Player.HandOutcome.Null) {
 					if(label_handValue_setteEMezzo.gameObject.activeSelf == true) {
 						label_handValue_setteEMezzo.gameObject.SetActive(false);
 					}

@@ -572,7 +572,7 @@ public class sc_GameReferee : MonoBehaviour {
 							if (gameType == GameType.Local) {
 								// Only a local game moves the top deck card itself. In online play
 								// the card arrives through the network.
-								Message_MoveCard distributeMessage = new Message_MoveCard( deck.cardPool.GetFirstCard(), Players.GetCurrentPlayerSeat().cardPool, true );   
+								Message_MoveCard distributeMessage = new Message_MoveCard( deck.cardPool.GetFirstCard(), Players.GetCurrentPlayerSeat().cardPool, true, 0 );   
 								waitList.Add( distributeMessage.GUID );
 								server.ReceiveMessage( distributeMessage, false );
 							}

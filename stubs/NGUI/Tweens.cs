@@ -1,0 +1,203 @@
+// Stand-in for the NGUI UI toolkit: tweens (UITweener and the position, scale, rotation, alpha and height tweens).
+using System.Collections.Generic;
+using UnityEngine;
+
+public abstract class UITweener : MonoBehaviour
+{
+    public enum Method
+    {
+        Linear,
+        EaseIn,
+        EaseOut,
+        EaseInOut,
+    }
+
+    public enum Style
+    {
+        Once,
+        Loop,
+        PingPong,
+    }
+
+    public static UITweener current;
+
+    public Method method = Method.Linear;
+    public Style style = Style.Once;
+    public bool ignoreTimeScale = true;
+    public float delay;
+    public float duration = 1f;
+    public int tweenGroup;
+    public List<EventDelegate> onFinished = new List<EventDelegate>();
+    public GameObject eventReceiver;
+    public string callWhenFinished;
+
+    bool mForward = true;
+    bool mStarted;
+    float mWait;
+    float mFactor;
+
+    public float tweenFactor
+    {
+        get { return mFactor; }
+        set { mFactor = Mathf.Clamp01(value); }
+    }
+
+    public AnimationOrTween.Direction direction
+    {
+        get { return mForward ? AnimationOrTween.Direction.Forward : AnimationOrTween.Direction.Reverse; }
+    }
+
+    void Update()
+    {
+        float dt = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
+        if (!mStarted)
+        {
+            mStarted = true;
+            mWait = delay;
+        }
+        if (mWait > 0f)
+        {
+            mWait -= dt;
+            return;
+        }
+        float step = duration > 0f ? dt / duration : 1f;
+        mFactor += mForward ? step : -step;
+        if (style == Style.Loop && (mFactor > 1f || mFactor < 0f))
+        {
+            mFactor -= Mathf.Floor(mFactor);
+        }
+        else if (style == Style.PingPong && (mFactor > 1f || mFactor < 0f))
+        {
+            mFactor = mFactor > 1f ? 2f - mFactor : -mFactor;
+            mForward = !mForward;
+        }
+        if (style == Style.Once && (mFactor > 1f || mFactor < 0f))
+        {
+            mFactor = Mathf.Clamp01(mFactor);
+            Sample(mFactor, true);
+            enabled = false;
+            UITweener prev = current;
+            current = this;
+            EventDelegate.Execute(onFinished);
+            if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
+            {
+                eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
+            }
+            current = prev;
+        }
+        else
+        {
+            Sample(mFactor, false);
+        }
+    }
+
+    public void Play()
+    {
+        Play(true);
+    }
+
+    public void PlayForward()
+    {
+        Play(true);
+    }
+
+    public void PlayReverse()
+    {
+        Play(false);
+    }
+
+    public void Play(bool forward)
+    {
+        mForward = forward;
+        enabled = true;
+    }
+
+    public void Toggle()
+    {
+        Play(!mForward);
+    }
+
+    public void ResetToBeginning()
+    {
+        mStarted = false;
+        mFactor = mForward ? 0f : 1f;
+        Sample(mFactor, false);
+    }
+
+    public void Sample(float factor, bool isFinished)
+    {
+        float f = Mathf.Clamp01(factor);
+        switch (method)
+        {
+            case Method.EaseIn:
+                f = 1f - Mathf.Cos(f * Mathf.PI * 0.5f);
+                break;
+            case Method.EaseOut:
+                f = Mathf.Sin(f * Mathf.PI * 0.5f);
+                break;
+            case Method.EaseInOut:
+                f = (1f - Mathf.Cos(f * Mathf.PI)) * 0.5f;
+                break;
+        }
+        OnUpdate(f, isFinished);
+    }
+
+    protected abstract void OnUpdate(float factor, bool isFinished);
+}
+
+public class TweenPosition : UITweener
+{
+    public Vector3 from;
+    public Vector3 to;
+
+    protected override void OnUpdate(float factor, bool isFinished)
+    {
+        transform.localPosition = from * (1f - factor) + to * factor;
+    }
+}
+
+public class TweenScale : UITweener
+{
+    public Vector3 from = Vector3.one;
+    public Vector3 to = Vector3.one;
+
+    protected override void OnUpdate(float factor, bool isFinished)
+    {
+        transform.localScale = from * (1f - factor) + to * factor;
+    }
+}
+
+public class TweenRotation : UITweener
+{
+    public Vector3 from;
+    public Vector3 to;
+
+    protected override void OnUpdate(float factor, bool isFinished)
+    {
+        transform.localEulerAngles = from * (1f - factor) + to * factor;
+    }
+}
+
+public class TweenAlpha : UITweener
+{
+    public float from = 1f;
+    public float to = 1f;
+
+    protected override void OnUpdate(float factor, bool isFinished)
+    {
+        UIRect r = GetComponent<UIRect>();
+        if (r != null) r.alpha = from * (1f - factor) + to * factor;
+    }
+}
+
+public class TweenHeight : UITweener
+{
+    public float from = 100f;
+    public float to = 100f;
+
+    protected override void OnUpdate(float factor, bool isFinished)
+    {
+        UIWidget w = GetComponent<UIWidget>();
+        if (w != null) w.height = Mathf.RoundToInt(from * (1f - factor) + to * factor);
+    }
+}
