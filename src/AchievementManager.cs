@@ -5,6 +5,7 @@ using UnityEngine;
 using IO = System.IO;
 using Extensions = Daltebex.Extensions;
 using System;
+using SocialNetwork = SocialCommon.SocialNetwork;
 
 public class SocialProfile { 
 	public SocialNetwork network;

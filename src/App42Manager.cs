@@ -21,6 +21,7 @@ using ScoreBoardService = com.shephertz.app42.paas.sdk.csharp.game.ScoreBoardSer
 using Game = com.shephertz.app42.paas.sdk.csharp.game.Game;
 using Score = com.shephertz.app42.paas.sdk.csharp.game.Game.Score;
 using PushNotificationService = com.shephertz.app42.paas.sdk.csharp.pushNotification.PushNotificationService;
+using SocialNetwork = SocialCommon.SocialNetwork;
 
 public class App42Manager : BetterMonoBehaviour<App42Manager> {
 	#region Singleton

@@ -13,6 +13,7 @@ using com.shephertz.app42.gaming.multiplayer.client.message;
 using com.shephertz.app42.gaming.multiplayer.client.transformer;
 using com.shephertz.app42.paas.sdk.csharp.gamestats;
 using SetteEMezzoLogic.Referee;
+using SocialNetwork = SocialCommon.SocialNetwork;
 
 public class AppWarpManager : BetterMonoBehaviour
         <AppWarpManager>

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Daltebex;
+using SocialNetwork = SocialCommon.SocialNetwork;
 
 public class MultiplayerCardUI : MonoBehaviour {
 	public Transform recentsT;

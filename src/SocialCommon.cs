@@ -15,7 +15,7 @@ public class SocialCommon
 {
 	public enum SocialNetwork
 	{
-		Facebook,
+		Facebook = 1,
 		Twitter,
 		GooglePlus
 	}

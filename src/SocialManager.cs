@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Facebook;
 using SimpleJSON;
 using UnityEngine;
+using SocialNetwork = SocialCommon.SocialNetwork;
 
 /// <summary>
 /// Connects the player's Facebook, Twitter and Google+ accounts to the App42 backend and gathers

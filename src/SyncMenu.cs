@@ -1,4 +1,5 @@
 using UnityEngine;
+using SocialNetwork = SocialCommon.SocialNetwork;
 
 public class SyncMenu : MonoBehaviour
 {

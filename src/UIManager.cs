@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Daltebex;
+using SocialNetwork = SocialCommon.SocialNetwork;
 
 public class UIManager : BetterMonoBehaviour<UIManager> {
 	#region BRISCOLA

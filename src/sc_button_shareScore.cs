@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using BelbeRio.DataTypes;
+using SocialNetwork = SocialCommon.SocialNetwork;
 
 public class sc_button_shareScore : MonoBehaviour
 {
