@@ -189,6 +189,8 @@ namespace UnityEngine
                 if (r is IEnumerator e && Runs(b)) b.StartCoroutine(e);
             }
             foreach (MonoBehaviour b in snapshot)
+                if (b.started && Runs(b)) Call(b, "FixedUpdate");
+            foreach (MonoBehaviour b in snapshot)
                 if (b.started && Runs(b)) Call(b, "Update");
 
             foreach (Invocation inv in invokes.ToArray())
