@@ -1,4 +1,5 @@
 // The start: the builder of the game scene "main", which the menu loads additively.
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Host
@@ -8,11 +9,7 @@ namespace Host
         public static void BuildMain()
         {
             GameObject inside = Node("MainInside", Node("MainGame", null));
-            GameObject cameraGo = Node("Main Camera", inside);
-            cameraGo.tag = "MainCamera";
-            cameraGo.AddComponent<Camera>();
-            cameraGo.AddComponent<UICamera>();
-            sc_ScreenResManager screen = cameraGo.AddComponent<sc_ScreenResManager>();
+            sc_ScreenResManager screen = MainCamera(inside).AddComponent<sc_ScreenResManager>();
             screen.workingScreenAspectRatio = new Vector2(16f, 9f);
             screen.anchors = new UIAnchor[0];
             screen.stretchers = new UIStretch[0];
@@ -76,7 +73,7 @@ namespace Host
             SettingsButton(settingsButton, sc_Button_OpenInGameSettings.ButtonAction.OpenSettings, screen, settingsPortrait, settingsLandscape, settingsShow);
             foreach (GameObject popup in new[] { settingsPortrait, settingsLandscape })
             {
-                popup.AddComponent<sc_GUI_inGameSettings>();
+                popup.AddComponent<sc_GUI_inGameSettings>().tableSelector = Tables(popup);
                 GameObject resume = Node("Resume", popup);
                 resume.AddComponent<UIButton>();
                 SettingsButton(resume, sc_Button_OpenInGameSettings.ButtonAction.CloseSettings, screen, settingsPortrait, settingsLandscape, settingsShow);
@@ -134,6 +131,20 @@ namespace Host
             pool.stackType = stackType;
             pool.stretchIfMoreThanCards = stretchIfMoreThan;
             return pool;
+        }
+
+        // The table colours carousel of the in-game settings: children "0" to "3", each with its
+        // swatch; it keeps the chosen table that closing the settings stores.
+        static TableSelection Tables(GameObject popup)
+        {
+            GameObject go = Node("Tables", popup);
+            TableSelection tables = go.AddComponent<TableSelection>();
+            tables.centerOnChild = go.AddComponent<UICenterOnChild>();
+            tables.centersOnChild = new List<UICenterOnChild>();
+            tables.tableBackground = new UISprite[0];
+            foreach (string name in new[] { "0", "1", "2", "3" })
+                Sprite("Swatch", Node(name, go));
+            return tables;
         }
 
         // A seat: tagged as sc_RoomSetup finds it, its cards laid in a line, and its chips, which

@@ -8,23 +8,39 @@ namespace Host
 {
     public static partial class Scenes
     {
-        public const string CardPrefabPath = "Prefabs/Game Elements/Cards/Card";
-        public const string DeckAtlasPath = "Cards/Napoletane";
+        const string CardPrefabPath = "Prefabs/Game Elements/Cards/Card";
+        const string DeckAtlasPath = "Cards/Napoletane";
         const string RoomSetupPrefabPath = "Prefabs/Room Setup";
 
         public static void RegisterAll()
         {
             EngineLoop.RegisterScene("menu", BuildMenu);
             EngineLoop.RegisterScene("main", BuildMain);
-            EngineLoop.RegisterResource(RoomSetupPrefabPath, RoomSetupPrefab());
-            EngineLoop.RegisterResource(CardPrefabPath, CardPrefab());
-            EngineLoop.RegisterResource(DeckAtlasPath, DeckAtlas());
+            Asset(RoomSetupPrefabPath, RoomSetupPrefab());
+            Asset(CardPrefabPath, CardPrefab());
+            Asset(DeckAtlasPath, DeckAtlas());
+        }
+
+        // A prefab is built asleep, then registered as an asset: it never wakes, its copies do.
+        static void Asset(string path, GameObject prefab)
+        {
+            EngineLoop.RegisterResource(path, prefab);
+            prefab.SetActive(true);
+        }
+
+        static GameObject Asleep(string name)
+        {
+            GameObject go = new GameObject(name);
+            go.SetActive(false);
+            return go;
         }
 
         // The first scene: the managers that live across scenes, then the menu and its UI Manager.
         public static void BuildMenu()
         {
             Kept("Better Prefs").AddComponent<BetterPrefs>();
+            sc_LocalizationManager localization = Kept("Localization Manager").AddComponent<sc_LocalizationManager>();
+            localization.localizationFile = Resources.Load<TextAsset>("Localization");
             Kept("Statistics Manager").AddComponent<StatisticsManager>();
             Kept("Achievements Manager").AddComponent<AchievementsManager>();
             Kept("App42 Manager").AddComponent<App42Manager>();
@@ -33,7 +49,7 @@ namespace Host
 
             GameObject menu = Node("MainMenu", null);
             GameObject inside = Node("MenuInside", menu);
-            Camera(inside);
+            MainCamera(inside);
             GameObject uiRoot = Node("UI Root", inside);
             uiRoot.AddComponent<UIRoot>();
             GameObject ui = Node("UI", uiRoot);
@@ -43,11 +59,9 @@ namespace Host
             UIManager manager = Node("UI Manager", null).AddComponent<UIManager>();
             manager.GameplayPanels = new List<GameObject>();
             manager.CardsAtlases = new List<UIAtlas>();
-            manager.MainMenuPanels = new List<GameObject>
-            {
-                MainMenu(ui, "Portrait", manager),
-                MainMenu(ui, "Landscape", manager),
-            };
+            // The copy on screen (landscape) comes first, so a typed path reaches it first.
+            GameObject landscape = MainMenu(ui, "Landscape", manager);
+            manager.MainMenuPanels = new List<GameObject> { MainMenu(ui, "Portrait", manager), landscape };
         }
 
         // One orientation's copy of the main menu, as UIManager and UIElements walk it. The children
@@ -132,7 +146,7 @@ namespace Host
         // The prefab that sc_Button_StartGame instantiates and keeps into the game scene.
         static GameObject RoomSetupPrefab()
         {
-            GameObject prefab = new GameObject("Room Setup");
+            GameObject prefab = Asleep("Room Setup");
             prefab.AddComponent<sc_RoomSetup>();
             return prefab;
         }
@@ -141,7 +155,7 @@ namespace Host
         // 2D collider for taps, and a lerper that waits until a move starts it.
         static GameObject CardPrefab()
         {
-            GameObject card = new GameObject("Card");
+            GameObject card = Asleep("Card");
             card.AddComponent<SpriteRenderer>();
             Node("Foreground", card).AddComponent<SpriteRenderer>();
             card.AddComponent<BoxCollider2D>();
@@ -154,7 +168,7 @@ namespace Host
         // the symbol sprites, as sc_Deck asks for them.
         static GameObject DeckAtlas()
         {
-            GameObject deck = new GameObject("Napoletane");
+            GameObject deck = Asleep("Napoletane");
             List<Sprite> sprites = new List<Sprite> { new Sprite { name = "Back" } };
             for (int n = 0; n < sc_Deck.CARDS_COUNT; n++)
             {
@@ -173,12 +187,13 @@ namespace Host
             return go;
         }
 
-        static void Camera(GameObject parent)
+        static GameObject MainCamera(GameObject parent)
         {
             GameObject go = Node("Main Camera", parent);
             go.tag = "MainCamera";
             go.AddComponent<Camera>();
             go.AddComponent<UICamera>();
+            return go;
         }
 
         static GameObject Node(string name, GameObject parent)
