@@ -74,6 +74,7 @@ namespace Host
             foreach (GameObject popup in new[] { settingsPortrait, settingsLandscape })
             {
                 popup.AddComponent<sc_GUI_inGameSettings>().tableSelector = Tables(popup);
+                InGameSettings(popup);
                 GameObject resume = Node("Resume", popup);
                 resume.AddComponent<UIButton>();
                 SettingsButton(resume, sc_Button_OpenInGameSettings.ButtonAction.CloseSettings, screen, settingsPortrait, settingsLandscape, settingsShow);

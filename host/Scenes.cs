@@ -62,6 +62,9 @@ namespace Host
             // The copy on screen (landscape) comes first, so a typed path reaches it first.
             GameObject landscape = MainMenu(ui, "Landscape", manager);
             manager.MainMenuPanels = new List<GameObject> { MainMenu(ui, "Portrait", manager), landscape };
+            BluetoothPage(manager);
+            MenuSettings(uiRoot, manager);
+            MenuOnline(uiRoot, manager);
         }
 
         // One orientation's copy of the main menu, as UIManager and UIElements walk it. The children

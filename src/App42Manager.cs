@@ -282,6 +282,7 @@ public class App42Manager : BetterMonoBehaviour<App42Manager> {
 			Instance.Log("Push", request, "success");
 			if (request == Request.Subscribe) {
 				BetterPrefs.SetBool(AppData.Prefs.RegisteredPush, true, false);
+				PlayerPrefs.SetString("regPush", MyUsername);
 				pushService.SubscribeToChannel("All", MyUsername, new PushCallback(Request.None));
 			} else if (request == Request.DeleteToken) {
 				pushService.DeleteDeviceToken(MyUsername, BetterPrefs.GetString(AppData.Prefs.PushDeviceID, string.Empty), new PushCallback(Request.StoreToken));

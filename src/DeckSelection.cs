@@ -186,7 +186,7 @@ public class DeckSelection : MonoBehaviour {
 	
 	void Selected(GameObject obj)
 	{
-		if (OrientationManager.CurrentOrientation != myOrientation || UIManager.CurrentPage != Page.Introduction) return;
+		if (OrientationManager.CurrentOrientation != myOrientation || UIManager.CurrentPage != Page.MainMenu) return;
 		int gameTypeChooser;
 		int.TryParse(obj.name, out gameTypeChooser);
 		string deckName = Enum.ToObject(typeof(Options.DeckStyles), gameTypeChooser).ToString();

@@ -79,6 +79,6 @@ public class ToggleButton : BetterMonoBehaviour<ToggleButton>
     public void OnClick()
     {
         // Only flips the stored value; the visuals follow on the next Refresh poll.
-        BetterPrefs.ToggleBool(Pref, false);
+        BetterPrefs.SetBool(Pref, !BetterPrefs.GetBool(Pref, GetPrefDefaults(Pref)), false);
     }
 }

@@ -488,11 +488,10 @@ public class UIElements
         {
             if (_SpinnersText == null)
             {
-                // Always reads index 1, which throws IndexOutOfRange when Spinners has one entry
-                // (game loaded), and throws on null when Spinners is null.
-                _SpinnersText = new UILabel[2];
-                _SpinnersText[0] = Spinners[0].transform.Find("Text").GetComponent<UILabel>();
-                _SpinnersText[1] = Spinners[1].transform.Find("Text").GetComponent<UILabel>();
+                // One per spinner (one once the game is loaded). Throws on null when Spinners is null.
+                _SpinnersText = new UILabel[Spinners.Length];
+                for (int i = 0; i < Spinners.Length; i++)
+                    _SpinnersText[i] = Spinners[i].transform.Find("Text").GetComponent<UILabel>();
             }
 
             return _SpinnersText;

@@ -353,7 +353,7 @@ public class sc_GameReferee : MonoBehaviour {
 								//Only the host decides the dealer, then sends it to everyone else
 								handPhase_ = HandPhases.CardDistribution;
 								Players.SelectRandomDealer();
-								WaitAck(new AckWaitHandler(server.ReceiveMessage( new Message_ChangeDealer( Players.GetDealer() ), true )),GamePhases.Playing);
+								WaitAck(new AckWaitHandler(server.ReceiveMessage( new Message_ChangeDealer( Players.GetDealer() ), false )),GamePhases.Playing);
 							}
 							break;
 						}
@@ -379,6 +379,7 @@ public class sc_GameReferee : MonoBehaviour {
 				case HandPhases.CardDistribution:
 					switch (gameType) {
 					case GameType.Local:
+					case GameType.BlueTooth:
 						for (int i=0; i<Players.players.Count; i++) {
 							Player p = Players.GetPlayerWithPlayOrder(i+1);
 							
@@ -452,6 +453,7 @@ public class sc_GameReferee : MonoBehaviour {
 
 						switch (gameType) {
 						case GameType.Local:
+						case GameType.BlueTooth:
 							waitList.Add(server.ReceiveMessage( new Message_PlayerBet( Players.GetDealer().name, betValue) ,false));
 							waitList.Add(server.ReceiveMessage( new Message_PlayerMoneyChange( Players.GetDealer().name, -betValue , false) ,false));
 							break;
@@ -531,6 +533,7 @@ public class sc_GameReferee : MonoBehaviour {
 							waitList.Add(message.GUID);
 							switch (gameType) {
 							case GameType.Local:
+							case GameType.BlueTooth:
 								server.ReceiveMessage( message, false );
 								
 								// Locally the money drops apart from the bet message, because bet
@@ -558,6 +561,7 @@ public class sc_GameReferee : MonoBehaviour {
 						waitList.Add( moveMessage.GUID );
 						switch(gameType) {
 						case GameType.Local:
+						case GameType.BlueTooth:
 							server.ReceiveMessage( moveMessage, false );
 							break;
 						
@@ -569,7 +573,7 @@ public class sc_GameReferee : MonoBehaviour {
 						
 						if(Players.current.lastMove == Player.Moves.Hit) {
 							//First we add card to the player pool
-							if (gameType == GameType.Local) {
+							if (gameType != GameType.Online) {
 								// Only a local game moves the top deck card itself. In online play
 								// the card arrives through the network.
 								Message_MoveCard distributeMessage = new Message_MoveCard( deck.cardPool.GetFirstCard(), Players.GetCurrentPlayerSeat().cardPool, true, 0 );   
@@ -711,6 +715,7 @@ public class sc_GameReferee : MonoBehaviour {
 				case HandPhases.SwitchToNextPlayer:
 					switch(gameType) {
 					case GameType.Local:
+					case GameType.BlueTooth:
 						// The player with the last play order ends the hand locally. Online play
 						// also ends it on the dealer.
 						if(Players.current.playOrder == Players.players.Count) {

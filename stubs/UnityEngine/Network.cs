@@ -1,7 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine): legacy networking (Network, NetworkView, NetworkPlayer, RPC).
-// Nothing opens a socket. A server "starts" locally; a connection attempt fails unless a relay (the
-// Bluetooth stand-in) accepts it through Network.connectHook. RPC calls are observable through
-// NetworkView.rpcSent / rpcSentToPlayer; NetworkView.Receive delivers an RPC that came from a peer.
+// Nothing opens a socket. A server "starts" locally; a client connects only over a link that the
+// Bluetooth stand-in holds (Network.connectHook), else the attempt fails next frame. Packets (a join, a
+// leave, an RPC for the view of the same object name) go out through Network.sendHook to every linked
+// device and come in through Network.Deliver. A client's RPC reaches the server only; buffered RPCs are
+// not replayed to later joiners. RPC calls are observable through NetworkView.rpcSent / rpcSentToPlayer.
 using System;
 using System.Collections.Generic;
 
@@ -28,6 +30,7 @@ namespace UnityEngine
         internal static readonly List<NetworkPlayer> connectionList = new List<NetworkPlayer>();
         internal static bool isServer, isClient;
         internal static Func<string, int, bool> connectHook;
+        internal static Action<object[]> sendHook;
 
         public static NetworkPlayer player { get; } = new NetworkPlayer(Guid.NewGuid().ToString("N"));
 
@@ -45,15 +48,57 @@ namespace UnityEngine
             isClient = ok;
             EngineLoop.nextFrame.Add(() =>
             {
-                if (ok) Broadcast("OnConnectedToServer", null);
-                else Broadcast("OnFailedToConnect", NetworkConnectionError.ConnectionFailed);
+                if (!ok)
+                {
+                    Broadcast("OnFailedToConnect", NetworkConnectionError.ConnectionFailed);
+                    return;
+                }
+                Send("join", "");
+                Broadcast("OnConnectedToServer", null);
             });
             return NetworkConnectionError.NoError;
         }
 
-        public static void Disconnect() { Reset(); }
+        public static void Disconnect()
+        {
+            if (isServer || isClient) Send("leave", "");
+            connectionList.Clear();
+            isServer = isClient = false;
+        }
 
         public static void RemoveRPCs(NetworkPlayer playerToRemove) { }
+
+        // A packet: kind, target guid ("" for any), sender guid, then the RPC's view name, name and arguments.
+        internal static void Send(string kind, string target, params object[] rest)
+        {
+            object[] packet = new object[3 + rest.Length];
+            packet[0] = kind;
+            packet[1] = target;
+            packet[2] = player.guid;
+            rest.CopyTo(packet, 3);
+            if (sendHook != null) sendHook(packet);
+        }
+
+        internal static void Deliver(object[] packet)
+        {
+            string target = (string)packet[1];
+            if (!isServer && !isClient || target.Length > 0 && target != player.guid) return;
+            NetworkPlayer from = new NetworkPlayer((string)packet[2]);
+            switch ((string)packet[0])
+            {
+                case "join":
+                    if (isServer) connectionList.Add(from);
+                    break;
+                case "leave":
+                    if (isServer && connectionList.Remove(from)) Broadcast("OnPlayerDisconnected", from);
+                    else if (!isServer) isClient = false;
+                    break;
+                default:
+                    foreach (NetworkView view in Object.FindObjectsOfType<NetworkView>())
+                        if (view.gameObject.name == (string)packet[3]) view.Receive((string)packet[4], (object[])packet[5]);
+                    break;
+            }
+        }
 
         internal static void Broadcast(string message, object value)
         {
@@ -65,6 +110,7 @@ namespace UnityEngine
         {
             connectionList.Clear();
             isServer = isClient = false;
+            BluetoothMultiplayerAndroid.Reset();
         }
     }
 
@@ -81,6 +127,7 @@ namespace UnityEngine
                 Debug.LogError("Can't send RPC function since no connection was started");
                 return;
             }
+            if (mode != RPCMode.Server || Network.isClient) Network.Send("rpc", "", gameObject.name, name, args);
             if (mode == RPCMode.All || mode == RPCMode.AllBuffered || mode == RPCMode.Server && Network.isServer)
                 Receive(name, args);
         }
@@ -89,6 +136,7 @@ namespace UnityEngine
         {
             if (rpcSentToPlayer != null) rpcSentToPlayer(this, name, target, args);
             if (target.guid == Network.player.guid) Receive(name, args);
+            else if (Network.isServer || Network.isClient) Network.Send("rpc", target.guid, gameObject.name, name, args);
         }
 
         internal void Receive(string name, object[] args)

@@ -1,0 +1,127 @@
+// The start: what the online code looks up in the menu scene. The Multiplayer card (a tap opens its
+// page, and the page's entrance connects to the realtime server), its two online start buttons
+// ("2": 1000 entry, "4": 10000), the friends card that MultiplayerCardUI fills with lobby players,
+// and the invite popup with its Yes and No buttons. The device starts offline (as the engine
+// stand-in has it): the "Wi-Fi" switch, a host control, turns its network on and off.
+using UnityEngine;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        static void MenuOnline(GameObject uiRoot, UIManager manager)
+        {
+            Kept("Wi-Fi").AddComponent<WiFi>();
+            Transform ui = uiRoot.transform.Find("UI");
+            ui.GetComponent<OptimizedPlayTween>().includeChildren = true;
+            uiRoot.transform.Find("Popups").GetComponent<OptimizedPlayTween>().includeChildren = true;
+            foreach (string side in new[] { "Landscape", "Portrait" })
+            {
+                Transform home = ui.Find(side).Find("Main Menu");
+                GameObject card = home.Find("Cards/Multiplayer").gameObject;
+                card.AddComponent<BoxCollider2D>();
+                MenuAnimationHelper helper = card.AddComponent<MenuAnimationHelper>();
+                helper.PressedTween = helper.EntranceTween = new UITweener[0];
+                card.AddComponent<UIButton>().onClick.Add(new EventDelegate(card.AddComponent<CardButton>(), "OnPress"));
+                OnlineTween(card, (int)UIManager.SubPage.MultiPlayer);
+                Transform fast = card.transform.Find("Content/Main/Fast Match");
+                UILabel credit = home.Find("Credit").GetComponent<UILabel>();
+                OnlineStart(fast.Find("2").gameObject, sc_Button_StartGame.MoneySetup.Low, manager, credit);
+                OnlineStart(fast.Find("4").gameObject, sc_Button_StartGame.MoneySetup.High, manager, credit);
+                FriendsCard(home.gameObject);
+                InvitePopup(uiRoot.transform.Find("Popups").Find(side).gameObject, manager);
+            }
+        }
+
+        static UITweener OnlineTween(GameObject go, int group)
+        {
+            TweenAlpha tween = go.AddComponent<TweenAlpha>();
+            tween.tweenGroup = group;
+            tween.duration = 0.3f;
+            tween.enabled = false;
+            return tween;
+        }
+
+        static void OnlineStart(GameObject go, sc_Button_StartGame.MoneySetup stake, UIManager manager, UILabel credit)
+        {
+            go.AddComponent<UIButton>();
+            sc_Button_StartGame button = go.AddComponent<sc_Button_StartGame>();
+            button.prefab_RoomSetup = (GameObject)Resources.Load(RoomSetupPrefabPath);
+            button.moneySetup = stake;
+            button.gameType = sc_GameReferee.GameType.Online;
+            button.playerNumbers = sc_RoomSetup.PlayersNumber.Two;
+            button.UIManagerInstance = manager;
+            button.creditLabel = credit;
+        }
+
+        // The friends card ("Main Menu/Multiplayer", awake from the start as MultiplayerCardUI's lobby
+        // updates need): two rows of recent opponents, each with its online light and the button
+        // that invites it; no friends rows (none signed in).
+        static void FriendsCard(GameObject home)
+        {
+            GameObject card = Node("Multiplayer", home);
+            MultiplayerCardUI friends = card.AddComponent<MultiplayerCardUI>();
+            friends.recentsScroll = Node("Recents", card);
+            friends.recentsScroll.AddComponent<UIScrollView>();
+            friends.recentsT = Node("Grid", friends.recentsScroll).transform;
+            friends.recentsVoid = Node("No Recents", card);
+            friends.friendsScroll = Node("Friends", card);
+            friends.friendsScroll.AddComponent<UIScrollView>();
+            friends.friendsScroll.AddComponent<UIPanel>();
+            friends.friendsT = Node("Grid", friends.friendsScroll).transform;
+            friends.friendsVoid = Node("No Friends", card);
+            friends.cellHeight = 80;
+            friends.facebookLogged = friends.facebookShare = Node("Facebook", card);
+            friends.twitterLogged = friends.twitterShare = Node("Twitter", card);
+            friends.googleLogged = friends.googleShare = Node("Google", card);
+            friends.mainShare = Node("Share", card).transform;
+            Node("Grid", friends.mainShare.gameObject).AddComponent<UIGrid>();
+            friends.spinner = Node("Spinner", card);
+            for (int i = 0; i < 2; i++)
+                FriendRow(friends.recentsT.gameObject, i.ToString());
+        }
+
+        static void FriendRow(GameObject grid, string name)
+        {
+            GameObject row = Node(name, grid);
+            Label("Name", row, "");
+            GameObject pic = Node("Pic", row);
+            pic.AddComponent<UITexture>();
+            Sprite("Online", Node("Frame Online", pic));
+            Transform id = Node("ID", row).transform;
+            Node("-", id.gameObject);
+            Node("Button", row).AddComponent<UIButton>().onClick.Add(new EventDelegate(() => UIManager.Instance.InvitePlayer(id)));
+            Sprite("Social", row);
+            foreach (string chooser in new[] { "C", "A", "Closer" })
+                Node(chooser, row).SetActive(false);
+            row.SetActive(false);
+        }
+
+        // The invite popup: shown by the popups tween group 9005, hidden by 9105.
+        static void InvitePopup(GameObject popups, UIManager manager)
+        {
+            GameObject invite = Node("Invite", popups);
+            OnlineTween(invite, 9005);
+            UITweener leave = OnlineTween(invite, 9105);
+            invite.AddComponent<sc_DeactivateObjectOnRequest>();
+            leave.eventReceiver = invite;
+            leave.callWhenFinished = "Deactivate";
+            Label("Title", invite, "");
+            Label("Details", invite, "");
+            Node("Texture", invite).AddComponent<UITexture>();
+            Node("Yes", invite).AddComponent<UIButton>().onClick.Add(new EventDelegate(manager, "AcceptInvite"));
+            Node("No", invite).AddComponent<UIButton>().onClick.Add(new EventDelegate(manager, "RefuseInvite"));
+            invite.SetActive(false);
+        }
+    }
+
+    public class WiFi : MonoBehaviour
+    {
+        void OnClick()
+        {
+            bool on = Application.internetReachability == NetworkReachability.NotReachable;
+            Application.internetReachability = on ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+            System.Console.WriteLine("[host] network " + (on ? "on" : "off"));
+        }
+    }
+}
