@@ -78,6 +78,7 @@ namespace Host
                 GameObject resume = Node("Resume", popup);
                 resume.AddComponent<UIButton>();
                 SettingsButton(resume, sc_Button_OpenInGameSettings.ButtonAction.CloseSettings, screen, settingsPortrait, settingsLandscape, settingsShow);
+                ClosedByResume(popup, resume);
                 popup.SetActive(false);
             }
             GameObject[] popups = { winPortrait.gameObject, winLandscape.gameObject, losePortrait.gameObject, loseLandscape.gameObject, settingsPortrait, settingsLandscape };

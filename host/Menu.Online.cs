@@ -1,8 +1,7 @@
 // The start: what the online code looks up in the menu scene. The Multiplayer card (a tap opens its
-// page, and the page's entrance connects to the realtime server), its two online start buttons
-// ("2": 1000 entry, "4": 10000), the friends card that MultiplayerCardUI fills with lobby players,
-// and the invite popup with its Yes and No buttons. The device starts offline (as the engine
-// stand-in has it): the "Wi-Fi" switch, a host control, turns its network on and off.
+// page, whose entrance connects to the realtime server), its two online start buttons ("2": 1000
+// entry, "4": 10000), the friends card that MultiplayerCardUI keeps, and the invite popup with its
+// Yes and No buttons. A watcher shows the connection and the room on the console.
 using UnityEngine;
 
 namespace Host
@@ -11,7 +10,7 @@ namespace Host
     {
         static void MenuOnline(GameObject uiRoot, UIManager manager)
         {
-            Kept("Wi-Fi").AddComponent<WiFi>();
+            Kept("Online Watch").AddComponent<OnlineWatch>();
             Transform ui = uiRoot.transform.Find("UI");
             ui.GetComponent<OptimizedPlayTween>().includeChildren = true;
             uiRoot.transform.Find("Popups").GetComponent<OptimizedPlayTween>().includeChildren = true;
@@ -54,9 +53,8 @@ namespace Host
             button.creditLabel = credit;
         }
 
-        // The friends card ("Main Menu/Multiplayer", awake from the start as MultiplayerCardUI's lobby
-        // updates need): two rows of recent opponents, each with its online light and the button
-        // that invites it; no friends rows (none signed in).
+        // The friends card ("Main Menu/Multiplayer"), awake from the start as the lobby updates of
+        // MultiplayerCardUI need it. Its lists stay empty: the game adds no recent opponents.
         static void FriendsCard(GameObject home)
         {
             GameObject card = Node("Multiplayer", home);
@@ -77,24 +75,6 @@ namespace Host
             friends.mainShare = Node("Share", card).transform;
             Node("Grid", friends.mainShare.gameObject).AddComponent<UIGrid>();
             friends.spinner = Node("Spinner", card);
-            for (int i = 0; i < 2; i++)
-                FriendRow(friends.recentsT.gameObject, i.ToString());
-        }
-
-        static void FriendRow(GameObject grid, string name)
-        {
-            GameObject row = Node(name, grid);
-            Label("Name", row, "");
-            GameObject pic = Node("Pic", row);
-            pic.AddComponent<UITexture>();
-            Sprite("Online", Node("Frame Online", pic));
-            Transform id = Node("ID", row).transform;
-            Node("-", id.gameObject);
-            Node("Button", row).AddComponent<UIButton>().onClick.Add(new EventDelegate(() => UIManager.Instance.InvitePlayer(id)));
-            Sprite("Social", row);
-            foreach (string chooser in new[] { "C", "A", "Closer" })
-                Node(chooser, row).SetActive(false);
-            row.SetActive(false);
         }
 
         // The invite popup: shown by the popups tween group 9005, hidden by 9105.
@@ -115,13 +95,17 @@ namespace Host
         }
     }
 
-    public class WiFi : MonoBehaviour
+    public class OnlineWatch : MonoBehaviour
     {
-        void OnClick()
+        bool online;
+        string room = "";
+
+        void Update()
         {
-            bool on = Application.internetReachability == NetworkReachability.NotReachable;
-            Application.internetReachability = on ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
-            System.Console.WriteLine("[host] network " + (on ? "on" : "off"));
+            if (online != AppWarpManager.AmOnline)
+                System.Console.WriteLine("[online] " + ((online = AppWarpManager.AmOnline) ? "connected as " + AppWarpManager.AppWarpID + ", in the lobby" : "offline"));
+            if (room != AppWarpManager.CurrentRoomID && (room = AppWarpManager.CurrentRoomID) != "")
+                System.Console.WriteLine("[online] in room " + room + ": " + string.Join(", ", Warp.roomParams ?? new System.Collections.Generic.Dictionary<string, object>()));
         }
     }
 }

@@ -62,6 +62,7 @@ namespace Host
             // The copy on screen (landscape) comes first, so a typed path reaches it first.
             GameObject landscape = MainMenu(ui, "Landscape", manager);
             manager.MainMenuPanels = new List<GameObject> { MainMenu(ui, "Portrait", manager), landscape };
+            ProgressMenu(uiRoot);
             BluetoothPage(manager);
             MenuSettings(uiRoot, manager);
             MenuOnline(uiRoot, manager);

@@ -1047,6 +1047,7 @@ public class App42Manager : BetterMonoBehaviour<App42Manager> {
 		}
 	}
 	public static void SendSingleStatToStorage (string statID, object statValue) {
+		Instance.StartCoroutine(_SendSingleStatToStorage(statID, statValue));
 	}
 	private static IEnumerator _SendSingleStatToStorage (string statID, object statValue) {
 		float timeOut = Time.timeSinceLevelLoad;

@@ -906,7 +906,6 @@ public class AppWarpManager : BetterMonoBehaviour
         if (UIManager.Instance != null && !UIManager.gameLoaded)
             UIManager.Instance.DeselectedElement();
 
-        UIManager.ShowToast(text);
         if (UIManager.gameLoaded)
         {
             // Credit is read before it is overwritten; the default is 10000.
@@ -921,6 +920,7 @@ public class AppWarpManager : BetterMonoBehaviour
             
             UIManager.GoBackToMainMenu(true);
         }
+        UIManager.ShowToast(text);
     }
     #endregion
 

@@ -399,11 +399,6 @@ public class SocialManager : BetterMonoBehaviour<SocialManager>
 			Instance.Log("Will search Twitter buddies");
 			socialNetworks++;
 		}
-		if (App42Manager.SocialNetworksOnDevice.Contains(SocialNetwork.GooglePlus) && !Instance.LoadedFriends[3])
-		{
-			Instance.Log("Will search G+ buddies");
-			socialNetworks++;
-		}
 		if (!Instance.LoadedFriends[1] && App42Manager.SocialNetworksOnDevice.Contains(SocialNetwork.Facebook))
 		{
 			if (SocialCommon.IsFacebookLoggedIn)

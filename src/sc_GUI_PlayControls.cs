@@ -36,7 +36,7 @@ public class sc_GUI_PlayControls : MonoBehaviour {
 		// Single player and Bluetooth games go by the hand phase; any other game type needs the
 		// playing phase, a confirmed bet or the dealer role, and no move already sent.
 		if(gameReferee.gameType == sc_GameReferee.GameType.Local || gameReferee.gameType == sc_GameReferee.GameType.BlueTooth) {
-			if(gameReferee.handPhase == sc_GameReferee.HandPhases.HitStand || gameReferee.handPhase == sc_GameReferee.HandPhases.ExecutingMove) {
+			if(gameReferee.handPhase == sc_GameReferee.HandPhases.HitStand) {
 				if(Players.GetCurrentPlayerSeat().currentPlayer.playerType == Player.PlayerType.LocalHuman || Players.GetCurrentPlayerSeat().currentPlayer.playerType == Player.PlayerType.LocalDebug) {
 					activeCondition = true;
 				}

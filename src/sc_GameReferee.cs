@@ -1532,6 +1532,7 @@ public class sc_GameReferee : MonoBehaviour {
                             if (gameType == GameType.Local || gameType == GameType.Online){BetterPrefs.SetInt(AppData.Prefs.Credit_Normal, BetterPrefs.GetInt(AppData.Prefs.Credit_Normal, 10000) + wonPlayer.currentBet);
                             }else if (gameType == GameType.BlueTooth){BetterPrefs.SetInt(AppData.Prefs.Credit_Bluetooth, BetterPrefs.GetInt(AppData.Prefs.Credit_Bluetooth, 10000) + wonPlayer.currentBet);
                             }
+                            wonPlayer.currentBet = 0;
 							
                         }
 

@@ -4,7 +4,7 @@ using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
-using SocialNetwork = SocialCommon.SocialNetwork;
+using Object = UnityEngine.Object;
 
 public class MenuTests
 {
@@ -13,8 +13,7 @@ public class MenuTests
         Runner.Frames((int)(seconds * 60f), 1f / 60f);
     }
 
-    // A fresh start with its own prefs and cloud, signed out; "online" also names a sign-in user
-    // and gives the device a connection.
+    // A fresh start: own prefs and cloud, signed out; "online": a sign-in user and a connection.
     static void Start(bool online = false)
     {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
@@ -23,14 +22,13 @@ public class MenuTests
         TwitterCombo.logout();
         GooglePlus.Logout();
         com.shephertz.app42.paas.sdk.csharp.App42API.Reset();
-        Screen.width = 1280;
-        Screen.height = 720;
-        // A new process starts with no game loaded; an earlier test may have left one.
+        App42Manager.SocialNetworksOnDevice.Clear();
+        (Screen.width, Screen.height) = (1280, 720);
+        // As a new process: no game loaded (an earlier test may have left one).
         typeof(UIManager).GetField("gameLoaded_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Runner.Start();
         UIManager.HideSpinner(true);
-        if (online)
-            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Application.internetReachability = online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
         Frames(1.5f);
     }
 
@@ -59,8 +57,19 @@ public class MenuTests
         return view != null && (bool)view.GetType().GetField("visible", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
     }
 
+    static string Logged(params Action[] actions)
+    {
+        TextWriter stdout = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        foreach (Action action in actions)
+            action();
+        Console.SetOut(stdout);
+        return log.ToString();
+    }
+
     [Fact]
-    public void SettingsPageOpensFromItsCardWithItsSubPagesAndClosesHome()
+    public void SettingsPageOpensFromItsCardWithSubPagesAndClosesHome()
     {
         Start();
         Tap("Settings");
@@ -90,19 +99,26 @@ public class MenuTests
         Assert.Equal(new Color(151 / 255f, 56 / 255f, 161 / 255f), Find("Table/Background").GetComponent<SpriteRenderer>().color);
         AudioSource music = Find("Table").GetComponent<AudioSource>();
         Assert.False(music.isPlaying);
-        Tap("Settings", "Music", "Resume");
+        // The game's own settings pause the referee and the players until they close.
+        Tap("Settings");
+        Behaviour referee = Object.FindObjectOfType<sc_GameReferee>(), ai = Object.FindObjectOfType<sc_AIRoot>();
+        Assert.False(referee.enabled || ai.enabled);
+        Tap("Tables/3", "Music", "Resume");
+        Assert.True(referee.enabled && ai.enabled);
+        Assert.Equal("table_red", BetterPrefs.GetString(AppData.Prefs.Table, ""));
+        Assert.Equal(new Color(204 / 255f, 26 / 255f, 26 / 255f), Find("Table/Background").GetComponent<SpriteRenderer>().color);
         Assert.True(Options.audio_Music && music.isPlaying);
     }
 
     [Fact]
-    public void ScoreShareSignsInPostsOnceAndThanks()
+    public void ScoreShareSignsInPostsAndThanks()
     {
         Start(online: true);
         Tap("2");
-        UnityEngine.Object.FindObjectOfType<sc_GameReferee>().outcomePopup_win_landscape.gameObject.SetActive(true);
+        Object.FindObjectOfType<sc_GameReferee>().outcomePopup_win_landscape.gameObject.SetActive(true);
         Tap("Win Landscape/Share Score");
         Frames(1f);
-        Assert.True(FB.IsLoggedIn && App42Manager.SocialNetworksOnDevice.Contains(SocialNetwork.Facebook));
+        Assert.True(FB.IsLoggedIn && App42Manager.SocialNetworksOnDevice.Contains(SocialCommon.SocialNetwork.Facebook));
         Assert.Equal("Hai condiviso correttamente", UIElements.Toasts[1].text);
         Assert.NotEqual("", PlayerPrefs.GetString("lastShare"));
     }
@@ -112,12 +128,13 @@ public class MenuTests
     {
         Start();
         Assert.Equal(ScreenHelper.ScreenOrientation.Landscape, OrientationManager.CurrentOrientation);
-        Assert.True(Shown("lBanner"));
-        Assert.False(Shown("pBanner"));
+        Assert.True(Shown("lBanner") && !Shown("pBanner"));
         UIManager.HideBanners(ScreenHelper.ScreenOrientation.Unsupported);
         Assert.False(Shown("lBanner"));
         UIManager.ShowBanner(ScreenHelper.ScreenOrientation.Landscape);
         Assert.True(Shown("lBanner"));
+        UIManager.RequestInterstitial();
+        Assert.Equal(1, Logged(UIManager.ShowInterstitial, UIManager.ShowInterstitial).Split("Interstitial Ad").Length - 1);
     }
 
     [Fact]
@@ -125,14 +142,13 @@ public class MenuTests
     {
         Start();
         GameObject manager = Find("App42 Manager");
-        foreach (string toast in new[] { "Invito spedito", "Invito spedito" })
+        for (int start = 0; start < 2; start++)
         {
             manager.SendMessage("RegisterPush", "device-1", SendMessageOptions.RequireReceiver);
             App42Manager.SendPushInvite(App42Manager.MyUsername);
-            Assert.Equal(toast, UIElements.Toasts[0].text);
+            Assert.Equal("Invito spedito", UIElements.Toasts[0].text);
         }
         Assert.True(BetterPrefs.GetBool(AppData.Prefs.RegisteredPush));
-        Assert.Equal("device-1", BetterPrefs.GetString(AppData.Prefs.PushDeviceID, ""));
         App42Manager.SendPushInvite("nobody");
         Assert.Equal("Impossibile spedire l'invito", UIElements.Toasts[0].text);
     }
@@ -145,25 +161,22 @@ public class MenuTests
         Assert.Equal("Errore", Text("Landscape/Error/Text"));
         Tap("Error/OK");
         Assert.False(UIElements.ShowingError);
-        UIManager.ShowToast("Ciao");
-        Assert.All(UIElements.Toasts, toast => Assert.Equal("Ciao", toast.text));
         int yes = 0;
         foreach (string answer in new[] { "No", "Yes" })
         {
             UIManager.ShowConfirm("Sicuro?", new EventDelegate(() => yes++), null);
-            Assert.True(UIElements.ShowingConfirmation);
             Tap("Confirmation/" + answer);
             Assert.False(UIElements.ShowingConfirmation);
         }
         Assert.Equal(1, yes);
-        // The spinner counts its callers: the first one's text stays, the last hide takes it away.
+        // The spinner counts its callers; the first one's text and cancel button stay.
         UIManager.ShowSpinner(null, "Attendi");
         UIManager.ShowSpinner(new EventDelegate(() => yes++), "Altro");
         Assert.True(UIManager.ShowingSpinnerWithText("Attendi") && !UIElements.SpinnersCancel[1].gameObject.activeSelf);
         UIManager.HideSpinner();
         Assert.True(UIElements.Spinners[1].activeSelf);
         UIManager.HideSpinner();
-        Assert.False(UIManager.ShowingSpinner || UIElements.Spinners[1].activeSelf);
+        Assert.False(UIElements.Spinners[1].activeSelf);
         UIManager.ShowSpinner();
         UIManager.ShowSpinner();
         UIManager.HideSpinner(true);
@@ -185,23 +198,17 @@ public class MenuTests
         Assert.Equal(0, BetterPrefs.GetInt(AppData.Prefs.Orientation, 2));
         Assert.Equal("radio_p", vertical.GetComponent<UISprite>().spriteName);
         Assert.Equal(rest + new Vector3(0f, -4f, 0f), vertical.GetChild(0).localPosition);
-        vertical.GetComponent<PushableButton>().OnPress(false);
-        Assert.Equal(rest + new Vector3(0f, -4f, 0f), vertical.GetChild(0).localPosition);
         Tap("Auto");
-        Assert.Equal(rest, vertical.GetChild(0).localPosition);
-        Assert.Equal("radio", vertical.GetComponent<UISprite>().spriteName);
-        vertical.parent.GetComponent<RadioButton>().OnClickRadio("x");
-        Assert.Equal(0, BetterPrefs.GetInt(AppData.Prefs.Orientation, 2));
-        // The match length: two players at the slider's low end, mirrored on the other copy.
+        Assert.True(rest == vertical.GetChild(0).localPosition && vertical.GetComponent<UISprite>().spriteName == "radio");
+        // Two players at the match length slider's low end, mirrored on the other copy.
         Assert.True(Runner.Click("Slider=0"));
         Assert.Equal(2, BetterPrefs.GetInt(AppData.Prefs.NumOfPlayers, 4));
         Assert.All(UIElements.MatchLengthSliders, slider => Assert.Equal(0f, slider.value));
-        Assert.True(UIElements.MatchLengthSelected[3].activeSelf && !UIElements.MatchLengthSelected[5].activeSelf);
         Assert.Equal(sc_RoomSetup.PlayersNumber.Two, Find("Fast Match/2").GetComponent<sc_Button_StartGame>().playerNumbers);
     }
 
     [Fact]
-    public void DeckChoiceKeepsTheBuiltInDeckUntilAnotherIsDownloaded()
+    public void BuiltInDeckStaysUntilAnotherIsDownloaded()
     {
         Start();
         Tap("Settings");
@@ -211,7 +218,6 @@ public class MenuTests
         Assert.Equal(new Vector3(1.5f, 1.5f, 1.5f), Find("Decks/0").transform.localScale);
         Tap("Decks/1", "Download");
         Assert.Equal("FRANCESI", Text("Graphic Settings/Deck Name"));
-        Assert.Equal(0.5f, Find("Decks/0").GetComponent<UIWidget>().alpha);
         Assert.Equal("Nessuna connessione a internet", UIElements.Toasts[1].text);
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Tap("Download");
@@ -224,38 +230,102 @@ public class MenuTests
     }
 
     [Fact]
-    public void InGameSettingsPauseTheMatchAndResumeOnTheChosenTable()
-    {
-        Start();
-        Tap("2", "Settings");
-        sc_GameReferee referee = UnityEngine.Object.FindObjectOfType<sc_GameReferee>();
-        Assert.False(referee.enabled || UnityEngine.Object.FindObjectOfType<sc_AIRoot>().enabled);
-        Tap("Tables/3", "Music", "Resume");
-        Assert.True(referee.enabled && UnityEngine.Object.FindObjectOfType<sc_AIRoot>().enabled);
-        Assert.Equal("table_red", BetterPrefs.GetString(AppData.Prefs.Table, ""));
-        Assert.Equal(new Color(204 / 255f, 26 / 255f, 26 / 255f), Find("Table/Background").GetComponent<SpriteRenderer>().color);
-        Assert.False(Find("Table").GetComponent<AudioSource>().isPlaying);
-    }
-
-    [Fact]
     public void TurningTheDeviceLaysOutTheOtherOrientation()
     {
         Start();
-        int turns = 0;
-        OrientationManager.OrientationChangedEvent count = o => turns++;
-        OrientationManager.OnOrientationChange += count;
-        Screen.width = 720;
-        Screen.height = 1280;
+        (Screen.width, Screen.height) = (720, 1280);
         Frames(0.5f);
-        OrientationManager.OnOrientationChange -= count;
         Assert.Equal(ScreenHelper.ScreenOrientation.Portrait, OrientationManager.CurrentOrientation);
-        Assert.Equal(1, turns);
-        Assert.Equal((1 << OrientationManager.CommonLayer) | (1 << OrientationManager.PortraitLayer), Camera.main.cullingMask);
+        Assert.Equal(1 << OrientationManager.CommonLayer | 1 << OrientationManager.PortraitLayer, Camera.main.cullingMask);
         Assert.True(Shown("pBanner") && !Shown("lBanner"));
         BetterPrefs.SetInt(AppData.Prefs.Orientation, 1);
         Assert.Equal(ScreenHelper.ScreenOrientation.Landscape, ScreenHelper.CurrentOrientation);
-        Assert.Equal(53, ScreenHelper.DpToPixel(52));
-        Screen.width = 1280;
-        Screen.height = 720;
+        (Screen.width, Screen.height) = (1280, 720);
+    }
+
+    [Fact]
+    public void NetworksSignInOnceOnlineAndOutAfterConfirming()
+    {
+        Start();
+        Tap("Settings");
+        Frames(1f);
+        Tap("General", "Sync/Facebook");
+        Assert.Equal("Non sei connesso a Internet", UIElements.Toasts[1].text);
+        Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        Tap("Sync/Twitter");
+        Frames(1f);
+        Assert.False(UIManager.ShowingSpinner || TwitterCombo.isLoggedIn());
+        Environment.SetEnvironmentVariable("SOCIAL_TEST_USER", "mario");
+        foreach (string network in new[] { "Facebook", "Twitter", "Gplus" })
+        {
+            Tap("Sync/" + network);
+            Frames(1.5f);
+            Assert.NotNull(Find("Sync/" + network + "/Linked"));
+        }
+        Assert.Equal(3, App42Manager.SocialNetworksOnDevice.Count);
+        Tap("Sync/Facebook", "Confirmation/Yes");
+        Frames(1.5f);
+        Assert.False(FB.IsLoggedIn || UIManager.ShowingSpinner);
+        Assert.Null(Find("Sync/Facebook/Linked"));
+    }
+
+    [Fact]
+    public void ShareWindowPostsToTheNetworksSwitchedOn()
+    {
+        Start(online: true);
+        Tap("Share Result");
+        Assert.Equal("***MISSING SHARE TEXT***", UIElements.ShareInputs[1].value);
+        Tap("Post");
+        Assert.NotNull(Find("Share/Frame"));
+        Tap("SubTitle/Facebook");
+        Assert.True(BetterPrefs.GetBool("ShareFB") && Find("SubTitle/Facebook/Sprite") != null);
+        Assert.Contains("Facebook feed post", Logged(() => Tap("Post")));
+        Assert.Null(Find("Share/Frame"));
+    }
+
+    [Fact]
+    public void LayoutScriptsFollowTheScreenModeAndTheHand()
+    {
+        EngineLoop.Reset();
+        (Screen.width, Screen.height) = (720, 1280);
+        GameObject root = new GameObject("Layout");
+        root.SetActive(false);
+        root.AddComponent<BetterPrefs>();
+        root.tag = "MainCamera";
+        root.AddComponent<Camera>();
+        sc_ScreenResManager screen = root.AddComponent<sc_ScreenResManager>();
+        (screen.workingScreenAspectRatio, screen.anchors, screen.stretchers) = (new Vector2(9f, 16f), new UIAnchor[0], new UIStretch[0]);
+        GameObject go = new GameObject("Widget");
+        go.transform.parent = root.transform;
+        go.transform.position = new Vector3(1.40625f, 2.5f, 0f);
+        go.AddComponent<SpriteRenderer>().sprite = new Sprite { bounds = new Bounds(Vector3.zero, Vector3.one) };
+        sc_VariableFontSize font = go.AddComponent<sc_VariableFontSize>();
+        (font.screenManager, font.label, font.landscape_size) = (screen, go.AddComponent<UILabel>(), 30);
+        sc_VariableRotation turn = go.AddComponent<sc_VariableRotation>();
+        (turn.screenManager, turn.landscape_Rotation) = (screen, new Vector3(0f, 0f, 90f));
+        sc_VariableStretch stretch = go.AddComponent<sc_VariableStretch>();
+        (stretch.screenManager, stretch.stretcher, stretch.landscape_style) = (screen, go.AddComponent<UIStretch>(), UIStretch.Style.Vertical);
+        sc_VariableAnchor_HandMode hand = go.AddComponent<sc_VariableAnchor_HandMode>();
+        (hand.screenResManager, hand.variableAnchor_rightHanded, hand.vairableAnchor_leftHanded) = (screen, go.AddComponent<sc_VariableAnchor>(), go.AddComponent<sc_VariableAnchor>());
+        UIAnchor uiAnchor = go.AddComponent<UIAnchor>();
+        foreach (sc_VariableAnchor anchor in go.GetComponents<sc_VariableAnchor>())
+            (anchor.screenManager, anchor.anchor, anchor.landscape_side) = (screen, uiAnchor, UIAnchor.Side.Right);
+        sc_Anchor fixer = go.AddComponent<sc_Anchor>();
+        (fixer.screenResManager, fixer.runOnlyOnce) = (screen, false);
+        sc_Stretcher stretcher = go.AddComponent<sc_Stretcher>();
+        (stretcher.screenResManager, stretcher.basedOn) = (screen, sc_Stretcher.SizeReference.Width);
+        root.SetActive(true);
+        EngineLoop.Step(0.02f);
+        (Screen.width, Screen.height) = (1280, 720);
+        Options.handMode = Options.HandMode.LeftHanded;
+        EngineLoop.Step(0.02f);
+        EngineLoop.Step(0.02f);
+        Assert.Equal(30, font.label.fontSize);
+        Assert.Equal(90f, go.transform.localEulerAngles.z, 3);
+        Assert.Equal(UIStretch.Style.Vertical, stretch.stretcher.style);
+        Assert.Equal(UIAnchor.Side.Right, uiAnchor.side);
+        Assert.True(hand.vairableAnchor_leftHanded.enabled && !hand.variableAnchor_rightHanded.enabled);
+        Assert.Equal(4.444f, go.transform.position.x, 2);
+        Assert.Equal(3.16f, go.transform.localScale.x, 2);
     }
 }

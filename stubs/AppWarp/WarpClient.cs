@@ -39,6 +39,7 @@ namespace com.shephertz.app42.gaming.multiplayer.client
         internal readonly HashSet<string> subscribed = new HashSet<string>();
         internal bool inLobby;
         internal bool lobbySubscribed;
+        float droppedAt;
 
         public static void initialize(string key, string hostAddress, int hostPort)
         {
@@ -73,13 +74,8 @@ namespace com.shephertz.app42.gaming.multiplayer.client
         // The object going away drops its connection: the room and lobby see the user leave.
         void OnDestroy()
         {
-            if (state != ConnectionState.CONNECTED)
-                return;
-            if (joined != null)
-                ExitRoom();
-            if (inLobby)
-                ExitLobby();
-            Zone.Clients.Remove(this);
+            if (userName != null)
+                EndSession();
         }
 
         void Listen(Type role, object listener)
@@ -120,18 +116,19 @@ namespace com.shephertz.app42.gaming.multiplayer.client
             return state == ConnectionState.CONNECTED ? WarpResponseResultCode.SUCCESS : WarpResponseResultCode.CONNECTION_ERROR;
         }
 
-        // Every other connected client that passes the test gets the notification.
+        // Every other connected client that passes the test gets the notification (a dropped one
+        // misses it).
         void NotifyOthers(Func<WarpClient, bool> test, Action<NotifyListener> call)
         {
             foreach (WarpClient c in Zone.Clients.ToArray())
-                if (!ReferenceEquals(c, this) && test(c))
+                if (!ReferenceEquals(c, this) && c.state == ConnectionState.CONNECTED && test(c))
                     c.Tell(call);
         }
 
         static void NotifyRoom(string roomId, Action<NotifyListener> call)
         {
             foreach (WarpClient c in Zone.Clients.ToArray())
-                if (c.subscribed.Contains(roomId))
+                if (c.state == ConnectionState.CONNECTED && c.subscribed.Contains(roomId))
                     c.Tell(call);
         }
 
@@ -151,18 +148,22 @@ namespace com.shephertz.app42.gaming.multiplayer.client
             Tell<ConnectionRequestListener>(l => l.onConnectDone(new ConnectEvent(r)));
         }
 
+        // Resumes a dropped session within the recovery allowance; after it the server has ended
+        // the session (the room and lobby saw the user leave) and the recovery fails.
         public void RecoverConnection()
         {
             byte r = userName == null ? WarpResponseResultCode.BAD_REQUEST : WarpResponseResultCode.SUCCESS_RECOVERED;
-            if (userName != null && state != ConnectionState.CONNECTED)
+            if (userName != null && state != ConnectionState.CONNECTED && Time.realtimeSinceStartup - droppedAt > recoveryAllowance)
             {
-                state = ConnectionState.CONNECTED;
-                Zone.Clients.Add(this);
+                EndSession();
+                r = WarpResponseResultCode.CONNECTION_ERROR;
             }
+            else if (userName != null)
+                state = ConnectionState.CONNECTED;
             Tell<ConnectionRequestListener>(l => l.onConnectDone(new ConnectEvent(r)));
         }
 
-        public void Disconnect()
+        void EndSession()
         {
             if (joined != null)
                 ExitRoom();
@@ -173,6 +174,11 @@ namespace com.shephertz.app42.gaming.multiplayer.client
             Zone.Clients.Remove(this);
             userName = null;
             state = ConnectionState.DISCONNECTED;
+        }
+
+        public void Disconnect()
+        {
+            EndSession();
             Tell<ConnectionRequestListener>(l => l.onDisconnectDone(new ConnectEvent(WarpResponseResultCode.SUCCESS)));
         }
 
@@ -392,11 +398,22 @@ namespace com.shephertz.app42.gaming.multiplayer.client
         // A private chat to a connected user: onPrivateChatReceived; false if the user is not online.
         public static bool ServerSendPrivateChat(string toUser, string sender, string message)
         {
-            WarpClient to = Zone.Clients.Find(c => c.userName == toUser);
+            WarpClient to = Zone.Clients.Find(c => c.userName == toUser && c.state == ConnectionState.CONNECTED);
             if (to == null)
                 return false;
             to.Tell<NotifyListener>(l => l.onPrivateChatReceived(sender, message));
             return true;
+        }
+
+        // A dropped connection, as a lost network gives it: the user's client is told
+        // CONNECTION_ERROR_RECOVERABLE and misses what is said until RecoverConnection resumes the
+        // session, which keeps its room and lobby for the recovery allowance.
+        public static void ServerDropConnection(string user)
+        {
+            WarpClient c = Zone.Clients.Find(x => x.userName == user);
+            c.state = ConnectionState.DISCONNECTED;
+            c.droppedAt = Time.realtimeSinceStartup;
+            c.Tell<ConnectionRequestListener>(l => l.onConnectDone(new ConnectEvent(WarpResponseResultCode.CONNECTION_ERROR_RECOVERABLE)));
         }
 
         // Forgets all rooms, custom user data and the RoomLogic hook; clients stay connected, outside any room.
