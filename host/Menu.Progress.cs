@@ -70,10 +70,10 @@ namespace Host
             GameObject root = Node("Late " + element, null);
             sc_LateMenuElement late = root.AddComponent<sc_LateMenuElement>();
             late.menuElement = element;
-            late.portraitPanel = Node("Panel Portrait", root).AddComponent<UIPanel>();
             late.landscapePanel_standard = Node("Panel Landscape", root).AddComponent<UIPanel>();
+            late.portraitPanel = Node("Panel Portrait", root).AddComponent<UIPanel>();
             late.landscapePanel_4_3 = Node("Panel 4_3 Landscape", root).AddComponent<UIPanel>();
-            foreach (UIPanel panel in new[] { late.portraitPanel, late.landscapePanel_standard, late.landscapePanel_4_3 })
+            foreach (UIPanel panel in new[] { late.landscapePanel_standard, late.portraitPanel, late.landscapePanel_4_3 })
             {
                 GameObject page = Page(element.ToString(), panel.gameObject, (int)group, (int)group + 100, true);
                 fill(page);
@@ -162,6 +162,7 @@ namespace Host
                     LeaderboardRow(rows, "Row");
                 LeaderboardPanel panel = go.AddComponent<LeaderboardPanel>();
                 panel.LeaderboardName = board;
+                panel.apex = "°";
                 panel.Grid = rows.transform;
                 panel.ScrollView = view.AddComponent<UIScrollView>();
                 view.AddComponent<UIPanel>();

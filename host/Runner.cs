@@ -92,7 +92,8 @@ namespace Host
             double last = 0.0;
             string tap = null;
             bool told = false;
-            float tapSince = 0f, nextTap = 0f, endAt = -1f;
+            // The first tap, too, comes a hand's moment after the menu shows (its start-up waits 0.1 s).
+            float tapSince = 0f, nextTap = TapGap, endAt = -1f;
             while (!EngineLoop.QuitRequested)
             {
                 float now = Time.time;

@@ -5,7 +5,8 @@ using UnityEngine;
 // Base of the scene singletons and of the polling buttons. Instance is found lazily in the scene,
 // since the subclasses keep their own private Awake. Start calls OnStart; while a subclass has set
 // UpdateMethod (ToggleButton, RadioButton, OrientationManager), it is called every UpdateRate seconds
-// from LateUpdate (subclasses keep their own Update), the first time on the first frame. Log writes only when DebugEnabled; LogError always writes.
+// from LateUpdate (subclasses keep their own Update), the first time on the first frame. Log writes
+// only when DebugEnabled; LogError always writes.
 public class BetterMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour
 {
     private static T instance_;

@@ -76,9 +76,7 @@ public class MenuTests
         Frames(1f);
         Assert.Equal(UIManager.SubPage.Settings, UIManager.CurrentSubPage);
         Assert.False(Runner.Click("Settings"));
-        Tap("General");
-        Assert.Equal(UIManager.SubPage.GeneralSettings, UIManager.CurrentSubPage);
-        Tap("General Settings/Back");
+        Tap("General", "General Settings/Back");
         Assert.Equal(UIManager.SubPage.Settings, UIManager.CurrentSubPage);
         Assert.Null(Find("General Settings"));
         Tap("Home");
@@ -117,7 +115,6 @@ public class MenuTests
         Tap("2");
         Object.FindObjectOfType<sc_GameReferee>().outcomePopup_win_landscape.gameObject.SetActive(true);
         Tap("Win Landscape/Share Score");
-        Frames(1f);
         Assert.True(FB.IsLoggedIn && App42Manager.SocialNetworksOnDevice.Contains(SocialCommon.SocialNetwork.Facebook));
         Assert.Equal("Hai condiviso correttamente", UIElements.Toasts[1].text);
         Assert.NotEqual("", PlayerPrefs.GetString("lastShare"));
@@ -135,6 +132,11 @@ public class MenuTests
         Assert.True(Shown("lBanner"));
         UIManager.RequestInterstitial();
         Assert.Equal(1, Logged(UIManager.ShowInterstitial, UIManager.ShowInterstitial).Split("Interstitial Ad").Length - 1);
+        GameObject ads = new GameObject("Ads");
+        ads.AddComponent<sc_BasicBanner>();
+        ads.AddComponent<sc_BannerIOSFixer>();
+        Frames(0.1f);
+        Assert.Null(ads.GetComponent<sc_BannerIOSFixer>());
     }
 
     [Fact]
@@ -253,7 +255,6 @@ public class MenuTests
         Assert.Equal("Non sei connesso a Internet", UIElements.Toasts[1].text);
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Tap("Sync/Twitter");
-        Frames(1f);
         Assert.False(UIManager.ShowingSpinner || TwitterCombo.isLoggedIn());
         Environment.SetEnvironmentVariable("SOCIAL_TEST_USER", "mario");
         foreach (string network in new[] { "Facebook", "Twitter", "Gplus" })

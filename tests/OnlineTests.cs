@@ -233,6 +233,30 @@ public class OnlineTests
     }
 
     [Fact]
+    public void AMatchWonOnlineLeavesTheRoomAndItsMenuButtonDisconnects()
+    {
+        Start();
+        Join();
+        Deal(14, 13, Me);
+        Chat("BET", "bob", "\"100\"");
+        Update("STAY", "bob", "\"HIT\"");
+        Chat("CURR_PLAYER", "bob", "\"" + Me + "\"");
+        Frames(1f);
+        Tap("Stand");
+        Chat("NEW_HAND", "server", "{\"players\":[{\"id\":\"" + Me + "\",\"lastHandOutcome\":\"WON\",\"lastAmountWon\":100,\"money\":2000,\"cards\":[14,5]},"
+            + "{\"id\":\"bob\",\"lastHandOutcome\":\"LOST\",\"lastAmountWon\":0,\"money\":0,\"cards\":[13,6]}],\"dealer\":\"" + Me + "\"}");
+        Frames(6f);
+        Assert.Single(Players.players);
+        Assert.Equal("", AppWarpManager.CurrentRoomID);
+        Assert.Equal(11000, BetterPrefs.GetInt(AppData.Prefs.Credit_Normal, 0));
+        Tap("Menu");
+        Frames(1f);
+        Assert.False(UIManager.gameLoaded);
+        Assert.False(AppWarpManager.AmOnline);
+        Assert.Equal(com.shephertz.app42.unity.wrapper.ConnectionState.DISCONNECTED, WarpClient.GetInstance().GetConnectionState());
+    }
+
+    [Fact]
     public void TheMoveTimerBetsThenStandsForAPlayerWhoWaits()
     {
         Start();
@@ -257,7 +281,7 @@ public class OnlineTests
     {
         Start();
         WarpClient carlPhone;
-        Inbox bob = Phone("bob", out carlPhone), carl = Phone("carl", out carlPhone);
+        Inbox bob = Phone("bob", out _), carl = Phone("carl", out carlPhone);
         Assert.Equal(new[] { Me, "bob", "carl" }, AppWarpManager.PlayersInLobby);
         AppWarpManager.SendInvite(2, "bob", "Bob", false);
         Frames(1f);
@@ -284,28 +308,5 @@ public class OnlineTests
         Assert.Empty(AppWarpManager.InvitesQueue);
         Assert.Equal("Invite", Warp.roomParams["Privacy"]);
         Assert.Equal(Me + " {\"roomID\":\"" + AppWarpManager.CurrentRoomID + "\"}", carl.got.Single());
-    }
-
-    [Fact]
-    public void ZZExplore()
-    {
-        Start();
-        Join();
-        sc_GameReferee referee = Deal(14, 13, "bob");
-        Tap("Fiche_Low");
-        Tap("Confirm");
-        Tap("Stand");
-        Chat("CURR_PLAYER", Me, "\"bob\"");
-        Frames(1f);
-        Update("STAY", "bob", "\"HIT\"");
-        Chat("NEW_HAND", "server", "{\"players\":[{\"id\":\"" + Me + "\",\"lastHandOutcome\":\"WON\",\"lastAmountWon\":200,\"money\":2000,\"cards\":[14,5]},"
-            + "{\"id\":\"bob\",\"lastHandOutcome\":\"LOST\",\"lastAmountWon\":0,\"money\":0,\"cards\":[13,6]}],\"dealer\":\"bob\"}");
-        Frames(8f);
-        Console.WriteLine("XX " + AppWarpManager.CurrentRoomID + " " + Players.players.Count + " " + BetterPrefs.GetInt(AppData.Prefs.Credit_Normal, 0));
-        Tap("Replay");
-        Frames(3f);
-        Console.WriteLine("XX " + AppWarpManager.CurrentRoomID + " " + string.Join(",", Warp.roomParams));
-        Deal(15, 16, Me);
-        Console.WriteLine("XX " + GameRefereeHelper.instance.currentPhase + " " + Players.players.Count);
     }
 }
