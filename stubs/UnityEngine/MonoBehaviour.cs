@@ -167,7 +167,7 @@ namespace UnityEngine
 
         public static void Step(float deltaTime)
         {
-            RunLoads();
+            EndOfFrame();
             Time.frameCount++;
             Time.unscaledDeltaTime = deltaTime;
             Time.deltaTime = deltaTime * Time.timeScale;
@@ -210,6 +210,12 @@ namespace UnityEngine
             foreach (Coroutine co in coroutines.ToArray())
                 if (!co.done && co.WaitsEndOfFrame) co.Run();
 
+            EndOfFrame();
+        }
+
+        // What was destroyed goes before the levels asked for are loaded, also for taps between frames.
+        static void EndOfFrame()
+        {
             while (destroyQueue.Count > 0)
             {
                 Object o = destroyQueue[0];
