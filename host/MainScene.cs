@@ -75,6 +75,7 @@ namespace Host
             {
                 popup.AddComponent<sc_GUI_inGameSettings>().tableSelector = Tables(popup);
                 InGameSettings(popup);
+                LeaveButton(popup, referee, screen);
                 GameObject resume = Node("Resume", popup);
                 resume.AddComponent<UIButton>();
                 SettingsButton(resume, sc_Button_OpenInGameSettings.ButtonAction.CloseSettings, screen, settingsPortrait, settingsLandscape, settingsShow);

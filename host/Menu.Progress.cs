@@ -1,8 +1,9 @@
 // The start: the menu's part for credits, statistics, achievements and leaderboards. The menu gets
 // the credit-buy popup (purchase buttons over the store, the video-ad reward) with its purchase
-// manager, and a button per screen. Each screen is a late menu element: UIManager loads it as the
-// scene "menu_statistics", "menu_achievements" or "menu_leaderboards", and its sc_LateMenuElement
-// moves one copy per orientation into the menu and plays the entrance tween of the screen's group.
+// manager, and a button per screen; the game's settings popup gets the way back to the menu.
+// Each screen is a late menu element: UIManager loads it as the scene "menu_statistics",
+// "menu_achievements" or "menu_leaderboards", and its sc_LateMenuElement moves one copy per
+// orientation into the menu and plays the entrance tween of the screen's group.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -52,6 +53,14 @@ namespace Host
             purchases.CreditBuyPopups = popups.ToArray();
             foreach (sc_Button_MoneyBuyActions action in actions)
                 action.moneyBuyPopups = purchases.CreditBuyPopups;
+        }
+
+        // In the game's settings popup: back to the menu, the entry fee given back if no hand has ended.
+        static void LeaveButton(GameObject popup, sc_GameReferee referee, sc_ScreenResManager screen)
+        {
+            sc_Button_BackToMainMenu leave = Button<sc_Button_BackToMainMenu>("Leave", popup);
+            leave.gameReferee = referee;
+            leave.screenResManager = screen;
         }
 
         static sc_Button_MoneyBuyActions MoneyAction(string name, GameObject parent, sc_Button_MoneyBuyActions.ButtonActions what)

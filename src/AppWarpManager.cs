@@ -908,14 +908,12 @@ public class AppWarpManager : BetterMonoBehaviour
 
         if (UIManager.gameLoaded)
         {
-            // Credit is read before it is overwritten; the default is 10000.
-            var multiBackup = BetterPrefs.GetInt(AppData.Prefs.Credit_Normal, 10000);
-            // If no game of the match has finished, the credit is restored from the backup and the
-            // credit read above is sent to storage.
+            // If no game of the match has finished, the credit is restored from the backup, here
+            // and in storage.
             if (GameRefereeHelper.instance != null && GameRefereeHelper.instance.numberOfGames == 0)
             {
                 BetterPrefs.SetInt(AppData.Prefs.Credit_Normal, BetterPrefs.GetInt(AppData.Prefs.BackupCredit, 0), true);
-                App42Manager.SendSingleStatToStorage(AppData.Prefs.Credit_Normal, multiBackup);
+                App42Manager.SendSingleStatToStorage(AppData.Prefs.Credit_Normal, BetterPrefs.GetInt(AppData.Prefs.BackupCredit, 0));
             }
             
             UIManager.GoBackToMainMenu(true);

@@ -23,7 +23,7 @@ public class sc_Button_BackToMainMenu : MonoBehaviour {
             int credit = BetterPrefs.GetInt(AppData.Prefs.Credit_Normal, 10000);
             if (gameReferee.numberOfGames == 0) {
                 BetterPrefs.SetInt(AppData.Prefs.Credit_Normal, BetterPrefs.GetInt(AppData.Prefs.BackupCredit, 0), true);
-                App42Manager.SendSingleStatToStorage(AppData.Prefs.Credit_Normal, credit);
+                App42Manager.SendSingleStatToStorage(AppData.Prefs.Credit_Normal, BetterPrefs.GetInt(AppData.Prefs.BackupCredit, 0));
             }
             else {
                 if (Players.GetOccupiedSeatOfType(sc_PlayerSeat.SeatType.CurrentPlayer) != null)

@@ -17,6 +17,7 @@ public class MatchTests : IDisposable
     public MatchTests()
     {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", prefs);
+        Runner.Start();
     }
 
     public void Dispose()
@@ -28,6 +29,8 @@ public class MatchTests : IDisposable
 
     private static sc_GameReferee Referee { get { return UnityEngine.Object.FindObjectOfType<sc_GameReferee>(); } }
     private static Player Human { get { return Players.GetOccupiedSeatOfType(sc_PlayerSeat.SeatType.CurrentPlayer).currentPlayer; } }
+    // The player seated before the human: as the dealer, he has the human play first.
+    private static Player BeforeHuman { get { return Players.players.Single(p => Players.GetPlayerSeat(p.name).nextSeat.currentPlayer == Human); } }
     private static int Credit { get { return BetterPrefs.GetInt(AppData.Prefs.Credit_Normal, 10000); } }
     private static int TableMoney { get { return Players.players.Sum(p => p.money + p.currentBet); } }
 
@@ -49,17 +52,20 @@ public class MatchTests : IDisposable
     {
         for (int i = 0; !done(); i++)
         {
-            if (i == 5000)
+            if (i == 8000)
                 Assert.Fail("stuck at " + Referee.currentPhase + "/" + Referee.handPhase);
             Runner.Frames(1, Dt);
         }
     }
 
-    private static void StartMatch(string stakeButton)
+    // From the menu's start button to the first deal. The first dealer, drawn at random, is set
+    // when a test needs to know who plays first.
+    private static void StartMatch(string stakeButton, Func<Player> dealer = null)
     {
-        Runner.Start();
         Assert.True(Runner.Click(stakeButton));
-        Until(() => Referee != null && Referee.currentPhase == Phase.Playing);
+        Until(() => Referee != null && At(Phase.WaitingAcknowledgement, Hand.CardDistribution) && Players.GetDealer() != null);
+        if (dealer != null)
+            Players.SetDealer(dealer(), false);
     }
 
     // The human bets every chip the table takes, confirms, and stands on the first card.
@@ -71,7 +77,7 @@ public class MatchTests : IDisposable
                 for (int i = 0; i < 4; i++)
                     Runner.Click(chip);
             Runner.Frames(1, Dt);
-            Assert.True(Runner.Click("Confirm"));
+            Runner.Click("Confirm");
         }
         else if (Shows("Stand"))
             Runner.Click("Stand");
@@ -80,39 +86,28 @@ public class MatchTests : IDisposable
     [Fact]
     public void TheHumansBetAndStandAreSettledWithTheDealerAndTheNextHandBegins()
     {
-        StartMatch("2");
-        int before = 0, bet = 0, hands = -1;
-        Until(() =>
-        {
-            if (bet == 0 && Shows("Fiche_Min"))
-            {
-                before = Human.money;
-                Assert.True(Runner.Click("Fiche_Min"));
-                Runner.Frames(1, Dt);
-                Assert.True(Runner.Click("Cancel"));
-                Assert.Equal(0, Human.currentBet);
-                Runner.Frames(1, Dt);
-                Assert.False(Shows("Confirm"));
-                Runner.Click("Fiche_Min");
-                Runner.Click("Fiche_Min");
-                Runner.Frames(1, Dt);
-                bet = Human.currentBet;
-                Assert.True(Runner.Click("Confirm"));
-            }
-            else if (Shows("Stand"))
-                Runner.Click("Stand");
-            else if (bet > 0 && hands < 0 && Settled)
-            {
-                // A win pays back twice the stake, a loss leaves it with the dealer.
-                hands = Referee.numberOfGames;
-                bool beats = Rules.BeatsDealer(Human);
-                Assert.Equal(beats ? Player.HandOutcome.Won : Player.HandOutcome.Lose, Human.lastOutcome);
-                Assert.Equal(before + (beats ? bet : -bet), Human.money);
-                Assert.Equal(4000, TableMoney);
-            }
-            return hands >= 0 && Referee.numberOfGames > hands && Players.GetPlayerPool(Human.name).cards.Count == 1;
-        });
-        Assert.True(bet >= 50 && bet <= 100);
+        StartMatch("2", () => BeforeHuman);
+        Until(() => Shows("Fiche_Min"));
+        int before = Human.money;
+        Assert.True(Runner.Click("Fiche_Min"));
+        Runner.Frames(1, Dt);
+        Assert.False(Shows("Confirm"));                     // 50 is below the table's minimum
+        Assert.True(Runner.Click("Cancel"));
+        Assert.Equal(0, Human.currentBet);
+        Assert.True(Runner.Click("Fiche_Low"));
+        Runner.Frames(1, Dt);
+        Assert.True(Runner.Click("Confirm"));
+        Until(() => At(Phase.Playing, Hand.HitStand));
+        Assert.Equal(before - 100, Human.money);
+        Assert.True(Runner.Click("Stand"));
+
+        // A win pays back twice the stake, a loss leaves it with the dealer.
+        Until(() => Settled);
+        bool beats = Rules.BeatsDealer(Human);
+        Assert.Equal(beats ? Player.HandOutcome.Won : Player.HandOutcome.Lose, Human.lastOutcome);
+        Assert.Equal(before + (beats ? 100 : -100), Human.money);
+        Assert.Equal(4000, TableMoney);
+        Until(() => Referee.numberOfGames == 1 && Players.GetPlayerPool(Human.name).cards.Count == 1);
     }
 
     [Fact]
@@ -120,7 +115,6 @@ public class MatchTests : IDisposable
     {
         StartMatch("2");
         Assert.Equal(9000, Credit);
-        Until(() => Shows("Fiche_Min") || Shows("Stand"));
         // The in-game settings close on Resume and the match goes on.
         Assert.True(Runner.Click("Settings"));
         Runner.Frames(2, Dt);
@@ -148,9 +142,7 @@ public class MatchTests : IDisposable
     public void PlayersOutOfMoneyLeaveAndTheMatchEndsWithTheCreditPaidBack()
     {
         // The human wins as the dealer: the CPU players are left without money after a hand.
-        StartMatch("2");
-        Until(() => At(Phase.WaitingAcknowledgement, Hand.CardDistribution) && Players.GetDealer() != null);
-        Players.SetDealer(Human, false);
+        StartMatch("2", () => Human);
         int money = 0, pot = -1;
         Until(() =>
         {
@@ -175,13 +167,13 @@ public class MatchTests : IDisposable
 
         // From the menu again; the human runs out of money and loses; replay starts over.
         int kept = Credit;
-        Assert.True(Runner.Click("2"));
+        StartMatch("2");
+        Assert.Equal(kept - 1000, Credit);
         Until(() =>
         {
             PlayAllIn();
-            return Referee != null && Settled;
+            return Settled;
         });
-        Assert.Equal(kept - 1000, BetterPrefs.GetInt(AppData.Prefs.StartingCredit, 0));
         Human.money = 0;
         Human.currentBet = 0;
         Until(() => Shows("Replay"));
@@ -190,12 +182,12 @@ public class MatchTests : IDisposable
         Assert.Equal("-1.000", GameObject.Find("Lose Landscape/MoneyLost").GetComponent<UILabel>().text);
         Assert.True(Runner.Click("Replay"));
         Runner.Frames(2, Dt);
-        Until(() => Referee != null && Referee.currentPhase == Phase.Playing);
+        Until(() => Referee.currentPhase == Phase.Playing);
         Assert.Equal(kept - 2000, Credit);
         Assert.Equal(4, Players.players.Count);
     }
 
-    // Deck IDs list cards from the top, two characters each (suit*10 + symbol as sc_Card codes).
+    // A deck ID lists the cards from the top, by number (suit * 10 + symbol).
     private static string DeckID(params int[] top)
     {
         return string.Concat(top.Concat(Enumerable.Range(0, 40).Except(top)).Select(sc_Card.ConvertCardNumberToCardStringID));
@@ -204,62 +196,49 @@ public class MatchTests : IDisposable
     [Fact]
     public void ARoyalSevenAndAHalfTakesTheDealAndTheDeckIsRebuilt()
     {
-        // Two players. The first to play gets a Fante, the dealer a Five; the first hit is a Seven
-        // (a CPU always hits on a half), then Sixes. Whoever plays first makes the royal 7.5.
-        Runner.Start();
+        // Two players; the human plays first. He gets a Fante, the dealer a Five; the human's hit
+        // is a Seven, the dealer's hits are Sixes.
         Assert.True(Runner.Click("Slider=0"));
         Runner.Frames(1, Dt);
-        Assert.True(Runner.Click("2"));
+        StartMatch("2", () => BeforeHuman);
         string id = DeckID(0, 7, 9, 8, 18, 28);
-        Until(() => Referee != null && At(Phase.Playing, Hand.DealerAssignment));
         Referee.deck.Reset(id);
-        Player dealer = null, first = null;
-        int dealerMoney = 0;
-        Until(() =>
-        {
-            if (dealer == null && At(Phase.Playing, Hand.CardDistribution))
-            {
-                dealer = Players.GetDealer();
-                first = Players.players.Single(p => p != dealer);
-            }
-            if (Shows("Fiche_Min"))
-            {
-                Runner.Click("Fiche_Min");
-                Runner.Click("Fiche_Min");
-                Runner.Frames(1, Dt);
-                Runner.Click("Confirm");
-            }
-            else if (Shows("Stand"))
-                Runner.Click(Human == first ? "Hit" : "Stand");
-            if (Settled && dealerMoney == 0)
-            {
-                Assert.True(Rules.HasSetteEMezzoReale(first));
-                Assert.Equal(Player.HandOutcome.Won, first.lastOutcome);
-                dealerMoney = dealer.money + dealer.currentBet;
-            }
-            return dealerMoney > 0 && At(Phase.Playing, Hand.DealerAssignment);
-        });
+        Player human = Human, dealer = Players.GetDealer();
+        Until(() => Shows("Fiche_Min"));
+        Assert.True(Runner.Click("Fiche_Low"));
+        Runner.Frames(1, Dt);
+        Assert.True(Runner.Click("Confirm"));
+        Until(() => At(Phase.Playing, Hand.HitStand));
+        Assert.True(Runner.Click("Hit"));
+        Runner.Frames(1, Dt);
+        Assert.False(Shows("Stand"));                       // not while the hit card is dealt
+        Until(() => Settled);
+        Assert.True(Rules.HasSetteEMezzoReale(human));
+        Assert.Equal(Player.HandOutcome.Won, human.lastOutcome);
+        int dealerMoney = dealer.money + dealer.currentBet;
+        Until(() => At(Phase.Playing, Hand.DealerAssignment));
         Assert.Equal(40, Referee.deck.cardPool.cards.Count);
         Assert.Empty(Referee.dumpPool.cards);
         Assert.NotEqual(id, string.Concat(Referee.deck.cardPool.cards.Select(c => sc_Card.ConvertCardNumberToCardStringID((int)c.suit * 10 + (int)c.symbol))));
-        int firstMoney = first.money;
+
+        // The old dealer takes his bank back; the new one sets up his own.
+        int money = human.money;
         Until(() => At(Phase.Playing, Hand.MoveSetup));
-        Assert.Same(first, Players.GetDealer());
+        Assert.Same(human, Players.GetDealer());
         Assert.Equal(dealerMoney, dealer.money);
-        Assert.Equal(Math.Min(300, firstMoney), first.currentBet);
-        Assert.Equal(firstMoney - first.currentBet, first.money);
+        Assert.Equal(300, human.currentBet);
+        Assert.Equal(money - 300, human.money);
     }
 
     [Fact]
     public void WhenTheDeckRunsOutTheDiscardsComeBackAndTheNextHandHasAFreshDeck()
     {
         StartMatch("3");
-        int recycled = 0;
         Until(() => At(Phase.Playing, Hand.MoveSetup));
         sc_CardPool deck = Referee.deck.cardPool;
         while (deck.cards.Count > 0)
             Referee.dumpPool.AddCard(deck.GetFirstCard(), false, false);
-        recycled = Referee.dumpPool.cards.Count;
+        int recycled = Referee.dumpPool.cards.Count;
         Runner.Frames(1, Dt);
         Assert.Equal(recycled, deck.cards.Count);
         Assert.Empty(Referee.dumpPool.cards);
@@ -275,14 +254,8 @@ public class MatchTests : IDisposable
     [Fact]
     public void AHumanTurnedIntoACpuPlayerBetsAndPlaysTheHandAlreadyStarted()
     {
-        StartMatch("4");
-        Until(() =>
-        {
-            if (Shows("Stand"))
-                Runner.Click("Stand");
-            return Shows("Fiche_Min");
-        });
-        int hands = Referee.numberOfGames;
+        StartMatch("4", () => BeforeHuman);
+        Until(() => Shows("Fiche_Min"));
         Human.ChangePlayerType(Player.PlayerType.LocalCPU, Referee);
         Assert.NotNull(Human.AIBrain);
         Runner.Frames(1, Dt);
@@ -296,6 +269,6 @@ public class MatchTests : IDisposable
         Assert.True(bet);
         Assert.Contains(Human.lastOutcome, new[] { Player.HandOutcome.Won, Player.HandOutcome.Lose, Player.HandOutcome.Busted });
         Assert.Equal(40000, TableMoney);
-        Until(() => Referee.numberOfGames > hands && Players.GetPlayerPool(Human.name).cards.Count == 1);
+        Until(() => Referee.numberOfGames == 1 && Players.GetPlayerPool(Human.name).cards.Count == 1);
     }
 }

@@ -285,5 +285,11 @@ public class ProgressTests
         BetterPrefs.SetInt(AppData.Prefs.Credit_Normal, 3000);
         Frames(0.5f);
         Assert.Equal(new[] { true, false, false }, new[] { "2", "3", "4" }.Select(b => GameObject.Find("SinglePlayer/Content/Main/Fast Match/" + b).GetComponent<UIButton>().isEnabled));
+
+        // Leaving the table before a hand has ended gives the entry fee back, in the cloud too.
+        Tap("2");
+        Assert.Equal(new[] { 2000, 2000 }, new[] { Credit, CloudStats()[AppData.Prefs.Credit_Normal].AsInt });
+        Tap("Settings", "Leave");
+        Assert.Equal(new[] { 3000, 3000 }, new[] { Credit, CloudStats()[AppData.Prefs.Credit_Normal].AsInt });
     }
 }
