@@ -137,6 +137,9 @@ namespace Host
                 if (rest > 0.0)
                     Thread.Sleep(TimeSpan.FromSeconds(rest));
             }
+            // As Unity does on quitting: every object hears OnApplicationQuit, where the game saves.
+            foreach (GameObject go in UnityEngine.Object.FindObjectsOfType<GameObject>())
+                go.SendMessage("OnApplicationQuit", SendMessageOptions.DontRequireReceiver);
             Watch.Flush();
             return 0;
         }

@@ -450,12 +450,12 @@ public class StatisticsManager : BetterMonoBehaviour<StatisticsManager>
 				{
 					MyStatistics.SingleWins2p++;
 					// The flag turns true as soon as one opponent still has money for the minimum
-					// bet. The game counts as won only when it stays false, meaning no opponent
-					// can cover that bet.
+					// bet, or is a dealer whose pot still holds it (the referee keeps such a dealer
+					// at the table). The game counts as won only when it stays false.
 					bool gameWonWithNoOpponentsLeft = false;
 					for (int i = 0; !gameWonWithNoOpponentsLeft && i < currentPlayer.opponents.Count; ++i)
 					{
-						if (currentPlayer.opponents[i].money >= Rules.GetMinBet())
+						if (currentPlayer.opponents[i].money >= Rules.GetMinBet() || currentPlayer.opponents[i].currentBet >= Rules.GetMinBet())
 							gameWonWithNoOpponentsLeft = true;
 					}
 					if (!gameWonWithNoOpponentsLeft)
@@ -481,7 +481,7 @@ public class StatisticsManager : BetterMonoBehaviour<StatisticsManager>
 					bool gameWonWithNoOpponentsLeft = false;
 					for (int i = 0; !gameWonWithNoOpponentsLeft && i < currentPlayer.opponents.Count; ++i)
 					{
-						if (currentPlayer.opponents[i].money >= Rules.GetMinBet())
+						if (currentPlayer.opponents[i].money >= Rules.GetMinBet() || currentPlayer.opponents[i].currentBet >= Rules.GetMinBet())
 							gameWonWithNoOpponentsLeft = true;
 					}
 					if (!gameWonWithNoOpponentsLeft)
@@ -511,7 +511,7 @@ public class StatisticsManager : BetterMonoBehaviour<StatisticsManager>
 					bool gameWonWithNoOpponentsLeft = false;
 					for (int i = 0; !gameWonWithNoOpponentsLeft && i < currentPlayer.opponents.Count; ++i)
 					{
-						if (currentPlayer.opponents[i].money >= Rules.GetMinBet())
+						if (currentPlayer.opponents[i].money >= Rules.GetMinBet() || currentPlayer.opponents[i].currentBet >= Rules.GetMinBet())
 							gameWonWithNoOpponentsLeft = true;
 					}
 					if (!gameWonWithNoOpponentsLeft)

@@ -134,9 +134,13 @@ public class ProgressTests
         Player me = Play(int.MaxValue);
         Assert.True(MatchOver);
         Assert.Equal(new[] { 10000, 9000 }, new[] { BetterPrefs.GetInt(AppData.Prefs.BackupCredit, 0), BetterPrefs.GetInt(AppData.Prefs.StartingCredit, 0) });
-        // Won: the whole table's money (two entry fees) comes back; lost: what was left, below a bet.
+        // Won: the table's money (two entry fees, less what the loser kept, below a bet) comes back
+        // and the gain goes to the scoreboard; lost: what was left, below a bet.
         if (GameObject.Find("Win Landscape") != null)
-            Assert.Equal(9000 + 2000, Credit);
+        {
+            Assert.InRange(Credit, 11001 - Rules.GetMinBet(), 11000);
+            Assert.Equal(Credit - 10000, App42Manager.MyScores[AppData.Leaderboards.LEADERBOARD_SINGLE].score);
+        }
         else
             Assert.True(Credit == 9000 + me.money && me.money < Rules.GetMinBet());
         Tap("Menu");
@@ -162,6 +166,23 @@ public class ProgressTests
         Assert.Equal(won * 100 + "%", Text("Single Player/Scroll View/Stats/2p_handsWon/Percent"));
         Assert.Equal(busted.ToString(), Text("Single Player/Scroll View/Stats/2p_sballato/Total"));
         Assert.Equal(Credit.ToString("N", ScoreFormatter.SCORE_FORMAT), Text("Single Player/Scroll View/Saldo/Saldo/Total"));
+    }
+
+    [Fact]
+    public void WonHandCountsAsAWonGameOnlyWhenTheOpponentCannotStay()
+    {
+        Start();
+        Player me = Play(0);
+        Player other = me.opponents[0];
+        StatisticsManager stats = Object.FindObjectOfType<StatisticsManager>();
+        me.lastOutcome = Player.HandOutcome.Won;
+        other.money = 0;
+        // Broke, but a dealer whose pot still holds a bet stays at the table.
+        other.currentBet = Rules.GetMinBet();
+        stats.HandEnd(Object.FindObjectOfType<sc_GameReferee>());
+        other.currentBet = 0;
+        stats.HandEnd(Object.FindObjectOfType<sc_GameReferee>());
+        Assert.Equal(new[] { 2, 1, 2 }, new[] { Stats.SingleWins2p, Stats.SingleGamesWon2p, Stats.WinStreak });
     }
 
     [Fact]
