@@ -208,9 +208,12 @@ public class MatchTests : IDisposable
         Assert.True(Runner.Click("Fiche_Low"));
         Runner.Frames(1, Dt);
         Assert.True(Runner.Click("Confirm"));
-        Until(() => At(Phase.Playing, Hand.HitStand));
-        Assert.True(Runner.Click("Hit"));
-        Runner.Frames(1, Dt);
+        Until(() =>
+        {
+            if (At(Phase.Playing, Hand.HitStand))
+                Runner.Click("Hit");
+            return Referee.handPhase == Hand.ExecutingMove;
+        });
         Assert.False(Shows("Stand"));                       // not while the hit card is dealt
         Until(() => Settled);
         Assert.True(Rules.HasSetteEMezzoReale(human));
