@@ -25,8 +25,8 @@ namespace Host
                 OnlineTween(card, (int)UIManager.SubPage.MultiPlayer);
                 Transform fast = card.transform.Find("Content/Main/Fast Match");
                 UILabel credit = home.Find("Credit").GetComponent<UILabel>();
-                OnlineStart(fast.Find("2").gameObject, sc_Button_StartGame.MoneySetup.Low, manager, credit);
-                OnlineStart(fast.Find("4").gameObject, sc_Button_StartGame.MoneySetup.High, manager, credit);
+                StartGame(fast.Find("2").gameObject, sc_Button_StartGame.MoneySetup.Low, sc_GameReferee.GameType.Online, sc_RoomSetup.PlayersNumber.Two, manager, credit);
+                StartGame(fast.Find("4").gameObject, sc_Button_StartGame.MoneySetup.High, sc_GameReferee.GameType.Online, sc_RoomSetup.PlayersNumber.Two, manager, credit);
                 FriendsCard(home.gameObject);
                 InvitePopup(uiRoot.transform.Find("Popups").Find(side).gameObject, manager);
             }
@@ -39,18 +39,6 @@ namespace Host
             tween.duration = 0.3f;
             tween.enabled = false;
             return tween;
-        }
-
-        static void OnlineStart(GameObject go, sc_Button_StartGame.MoneySetup stake, UIManager manager, UILabel credit)
-        {
-            go.AddComponent<UIButton>();
-            sc_Button_StartGame button = go.AddComponent<sc_Button_StartGame>();
-            button.prefab_RoomSetup = (GameObject)Resources.Load(RoomSetupPrefabPath);
-            button.moneySetup = stake;
-            button.gameType = sc_GameReferee.GameType.Online;
-            button.playerNumbers = sc_RoomSetup.PlayersNumber.Two;
-            button.UIManagerInstance = manager;
-            button.creditLabel = credit;
         }
 
         // The friends card ("Main Menu/Multiplayer"), awake from the start as the lobby updates of

@@ -103,12 +103,17 @@ namespace Host
         {
             GameObject go = Node(name, parent);
             Label("Label", go, "");
+            StartGame(go, stake, sc_GameReferee.GameType.Local, sc_RoomSetup.PlayersNumber.Four, manager, credit);
+        }
+
+        static void StartGame(GameObject go, sc_Button_StartGame.MoneySetup stake, sc_GameReferee.GameType type, sc_RoomSetup.PlayersNumber players, UIManager manager, UILabel credit)
+        {
             go.AddComponent<UIButton>();
             sc_Button_StartGame button = go.AddComponent<sc_Button_StartGame>();
             button.prefab_RoomSetup = (GameObject)Resources.Load(RoomSetupPrefabPath);
             button.moneySetup = stake;
-            button.gameType = sc_GameReferee.GameType.Local;
-            button.playerNumbers = sc_RoomSetup.PlayersNumber.Four;
+            button.gameType = type;
+            button.playerNumbers = players;
             button.UIManagerInstance = manager;
             button.creditLabel = credit;
         }
