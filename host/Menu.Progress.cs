@@ -71,23 +71,15 @@ namespace Host
             return action;
         }
 
-        // The loaded scene: the element and its three panels (portrait, 16:9 and 4:3 landscape), each
-        // holding a copy of the screen, a page of the menu with a button back home. Each time the
+        // The loaded scene: a late menu element whose pages each have a button back home. Each time the
         // screen comes in (its entrance group), it fills itself from what is saved now.
         static void LateScreen(sc_LateMenuElement.MenuElement element, UIManager.SubPage group, Action<GameObject> fill)
         {
-            GameObject root = Node("Late " + element, null);
-            sc_LateMenuElement late = root.AddComponent<sc_LateMenuElement>();
-            late.menuElement = element;
-            late.landscapePanel_standard = Node("Panel Landscape", root).AddComponent<UIPanel>();
-            late.portraitPanel = Node("Panel Portrait", root).AddComponent<UIPanel>();
-            late.landscapePanel_4_3 = Node("Panel 4_3 Landscape", root).AddComponent<UIPanel>();
-            foreach (UIPanel panel in new[] { late.landscapePanel_standard, late.portraitPanel, late.landscapePanel_4_3 })
+            LateElement(element, element.ToString(), group, page =>
             {
-                GameObject page = Page(element.ToString(), panel.gameObject, (int)group, (int)group + 100, true);
                 fill(page);
                 Call("Home", page, "DeselectedElement");
-            }
+            });
         }
 
         // Page gives a page its entrance tween first, then its exit tween.

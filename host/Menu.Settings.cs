@@ -13,8 +13,13 @@ namespace Host
 
         static void MenuSettings(GameObject uiRoot, UIManager manager)
         {
-            EngineLoop.RegisterScene("menu_settings", () => LateElement(sc_LateMenuElement.MenuElement.Settings, "Settings", SettingsPage));
-            EngineLoop.RegisterScene("menu_info", () => LateElement(sc_LateMenuElement.MenuElement.Info, "InfoPage", InfoPage));
+            EngineLoop.RegisterScene("menu_settings", () =>
+            {
+                GameObject root = LateElement(sc_LateMenuElement.MenuElement.Settings, "Settings", UIManager.SubPage.Settings, SettingsPage);
+                Pair<DeckSelection>(root, (a, b) => a.centersOnChild = new List<UICenterOnChild> { b.centerOnChild });
+                Pair<TableSelection>(root, (a, b) => a.centersOnChild = new List<UICenterOnChild> { b.centerOnChild });
+            });
+            EngineLoop.RegisterScene("menu_info", () => LateElement(sc_LateMenuElement.MenuElement.Info, "InfoPage", UIManager.SubPage.Info, InfoPage));
             Kept("Social Manager").AddComponent<SocialManager>();
 
             // The UI camera, the menu tweens that reach into the pages and popups, the orientation copies.
@@ -86,7 +91,7 @@ namespace Host
 
         // A late menu element's scene: three panels (portrait, landscape, landscape 4:3) each holding
         // one copy of the page, which sc_LateMenuElement moves into the menu.
-        static void LateElement(sc_LateMenuElement.MenuElement element, string name, System.Action<GameObject> fill)
+        static GameObject LateElement(sc_LateMenuElement.MenuElement element, string name, UIManager.SubPage group, System.Action<GameObject> fill)
         {
             GameObject root = Node("Late " + name, null);
             sc_LateMenuElement late = root.AddComponent<sc_LateMenuElement>();
@@ -94,14 +99,9 @@ namespace Host
             late.landscapePanel_standard = Node("Landscape", root).AddComponent<UIPanel>();
             late.portraitPanel = Node("Portrait", root).AddComponent<UIPanel>();
             late.landscapePanel_4_3 = Node("Landscape 4_3", root).AddComponent<UIPanel>();
-            int group = (int)(element == sc_LateMenuElement.MenuElement.Info ? UIManager.SubPage.Info : UIManager.SubPage.Settings);
             foreach (UIPanel panel in new[] { late.landscapePanel_standard, late.portraitPanel, late.landscapePanel_4_3 })
-                fill(Page(name, panel.gameObject, group, group + 100, true));
-            if (element == sc_LateMenuElement.MenuElement.Settings)
-            {
-                Pair<DeckSelection>(root, (a, b) => a.centersOnChild = new List<UICenterOnChild> { b.centerOnChild });
-                Pair<TableSelection>(root, (a, b) => a.centersOnChild = new List<UICenterOnChild> { b.centerOnChild });
-            }
+                fill(Page(name, panel.gameObject, (int)group, (int)group + 100, true));
+            return root;
         }
 
         static void Pair<T>(GameObject root, System.Action<T, T> link) where T : Component
