@@ -35,7 +35,8 @@ namespace Host
         }
 
         // A tap on the object named as GameObject.Find takes it (a name, "A/B" or "/A/B"): false when
-        // no such object is on screen or its button is disabled. "Name=0.5" drags a slider instead.
+        // no such object is on screen or its button is disabled. "Name=0.5" drags a slider instead,
+        // "Name=text" types the text into an input.
         public static bool Click(string target)
         {
             int eq = target.IndexOf('=');
@@ -54,6 +55,13 @@ namespace Host
 
         static bool Slide(GameObject go, string value)
         {
+            UIInput input = go.GetComponent<UIInput>();
+            if (input != null)
+            {
+                Console.WriteLine("> " + go.name + " = " + value);
+                input.value = value;
+                return true;
+            }
             UIProgressBar bar = go.GetComponent<UIProgressBar>();
             float v;
             if (bar == null || !float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out v))

@@ -1,7 +1,6 @@
 // Stand-in for the Amazon In-App Purchasing plugin (AmazonIAP, AmazonIAPManager, AmazonItem,
 // AmazonReceipt). No store is reached and nothing is ever paid: the item data request fails and
-// every purchase raises purchaseFailedEvent. Only a test may make one purchase succeed, by
-// calling SimulatePurchaseSuccess first.
+// every purchase raises purchaseFailedEvent.
 using System;
 using System.Collections.Generic;
 
@@ -31,8 +30,6 @@ public static class AmazonIAPManager
 
 public static class AmazonIAP
 {
-    private static readonly HashSet<string> testSuccesses = new HashSet<string>();
-
     public static void initiateItemDataRequest(string[] items)
     {
         if (AmazonIAPManager.itemDataRequestFailedEvent != null)
@@ -43,22 +40,9 @@ public static class AmazonIAP
 
     public static void initiatePurchaseRequest(string sku)
     {
-        if (testSuccesses.Remove(sku))
-        {
-            if (AmazonIAPManager.purchaseSuccessfulEvent != null)
-            {
-                AmazonIAPManager.purchaseSuccessfulEvent(new AmazonReceipt { sku = sku });
-            }
-        }
-        else if (AmazonIAPManager.purchaseFailedEvent != null)
+        if (AmazonIAPManager.purchaseFailedEvent != null)
         {
             AmazonIAPManager.purchaseFailedEvent("FAILED");
         }
-    }
-
-    // Stand-in only, for tests: the next purchase of sku succeeds.
-    public static void SimulatePurchaseSuccess(string sku)
-    {
-        testSuccesses.Add(sku);
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Google Mobile Ads plugin (GoogleMobileAds.Api): banners and interstitials.
 // No ad network is contacted: LoadAd "loads" at once and raises AdLoaded; an interstitial's Show
-// raises AdOpened then AdClosed and is then used up. Banner Show/Hide only keep the visibility.
+// uses it up. Banner Show/Hide only keep the visibility.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -76,8 +76,6 @@ namespace GoogleMobileAds.Api
         }
 
         public event EventHandler<EventArgs> AdLoaded;
-        public event EventHandler<EventArgs> AdOpened;
-        public event EventHandler<EventArgs> AdClosed;
 
         public void LoadAd(AdRequest request)
         {
@@ -95,19 +93,7 @@ namespace GoogleMobileAds.Api
 
         public void Show()
         {
-            if (!loaded)
-            {
-                return;
-            }
             loaded = false;
-            if (AdOpened != null)
-            {
-                AdOpened(this, EventArgs.Empty);
-            }
-            if (AdClosed != null)
-            {
-                AdClosed(this, EventArgs.Empty);
-            }
         }
     }
 }

@@ -5,8 +5,6 @@ using UnityEngine;
 public class UIButtonColor : MonoBehaviour
 {
     public GameObject tweenTarget;
-    public Color hover = new Color(0.88f, 0.88f, 0.88f, 1f);
-    public Color pressed = new Color(0.72f, 0.72f, 0.72f, 1f);
     public Color disabledColor = Color.grey;
 
     protected UISprite TargetSprite

@@ -4,27 +4,8 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-    public enum Method
-    {
-        Linear,
-        EaseIn,
-        EaseOut,
-        EaseInOut,
-    }
-
-    public enum Style
-    {
-        Once,
-        Loop,
-        PingPong,
-    }
-
     public static UITweener current;
 
-    public Method method = Method.Linear;
-    public Style style = Style.Once;
-    public bool ignoreTimeScale = true;
-    public float delay;
     public float duration = 1f;
     public int tweenGroup;
     public List<EventDelegate> onFinished = new List<EventDelegate>();
@@ -32,8 +13,6 @@ public abstract class UITweener : MonoBehaviour
     public string callWhenFinished;
 
     bool mForward = true;
-    bool mStarted;
-    float mWait;
     float mFactor;
 
     public float tweenFactor
@@ -49,29 +28,9 @@ public abstract class UITweener : MonoBehaviour
 
     void Update()
     {
-        float dt = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-        if (!mStarted)
-        {
-            mStarted = true;
-            mWait = delay;
-        }
-        if (mWait > 0f)
-        {
-            mWait -= dt;
-            return;
-        }
-        float step = duration > 0f ? dt / duration : 1f;
+        float step = duration > 0f ? Time.deltaTime / duration : 1f;
         mFactor += mForward ? step : -step;
-        if (style == Style.Loop && (mFactor > 1f || mFactor < 0f))
-        {
-            mFactor -= Mathf.Floor(mFactor);
-        }
-        else if (style == Style.PingPong && (mFactor > 1f || mFactor < 0f))
-        {
-            mFactor = mFactor > 1f ? 2f - mFactor : -mFactor;
-            mForward = !mForward;
-        }
-        if (style == Style.Once && (mFactor > 1f || mFactor < 0f))
+        if (mFactor > 1f || mFactor < 0f)
         {
             mFactor = Mathf.Clamp01(mFactor);
             Sample(mFactor, true);
@@ -119,27 +78,13 @@ public abstract class UITweener : MonoBehaviour
 
     public void ResetToBeginning()
     {
-        mStarted = false;
         mFactor = mForward ? 0f : 1f;
         Sample(mFactor, false);
     }
 
     public void Sample(float factor, bool isFinished)
     {
-        float f = Mathf.Clamp01(factor);
-        switch (method)
-        {
-            case Method.EaseIn:
-                f = 1f - Mathf.Cos(f * Mathf.PI * 0.5f);
-                break;
-            case Method.EaseOut:
-                f = Mathf.Sin(f * Mathf.PI * 0.5f);
-                break;
-            case Method.EaseInOut:
-                f = (1f - Mathf.Cos(f * Mathf.PI)) * 0.5f;
-                break;
-        }
-        OnUpdate(f, isFinished);
+        OnUpdate(Mathf.Clamp01(factor), isFinished);
     }
 
     protected abstract void OnUpdate(float factor, bool isFinished);
@@ -185,7 +130,7 @@ public class TweenAlpha : UITweener
 
     protected override void OnUpdate(float factor, bool isFinished)
     {
-        UIRect r = GetComponent<UIRect>();
+        UIWidget r = GetComponent<UIWidget>();
         if (r != null) r.alpha = from * (1f - factor) + to * factor;
     }
 }

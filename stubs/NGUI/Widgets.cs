@@ -4,8 +4,6 @@ using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour
 {
-    public abstract float alpha { get; set; }
-
     public void ResetAndUpdateAnchors()
     {
     }
@@ -13,24 +11,10 @@ public abstract class UIRect : MonoBehaviour
 
 public class UIWidget : UIRect
 {
-    public enum Pivot
-    {
-        TopLeft,
-        Top,
-        TopRight,
-        Left,
-        Center,
-        Right,
-        BottomLeft,
-        Bottom,
-        BottomRight,
-    }
-
     protected Color mColor = Color.white;
     protected int mWidth = 100;
     protected int mHeight = 100;
     public int depth;
-    public Pivot pivot = Pivot.Center;
 
     protected void Awake()
     {
@@ -42,7 +26,7 @@ public class UIWidget : UIRect
         set { mColor = value; }
     }
 
-    public override float alpha
+    public float alpha
     {
         get { return mColor.a; }
         set { Color c = mColor; c.a = value; color = c; }
@@ -77,18 +61,7 @@ public class UIAtlas : MonoBehaviour
 
 public class UISprite : UIWidget
 {
-    public enum Type
-    {
-        Simple,
-        Sliced,
-        Tiled,
-        Filled,
-        Advanced,
-    }
-
-    public UIAtlas atlas;
     public string spriteName;
-    public Type type = Type.Simple;
     public bool invert;
     float mFill = 1f;
 
@@ -106,8 +79,6 @@ public class UITexture : UIWidget
 
 public class UILabel : UIWidget
 {
-    public static System.Action<UILabel> onTextChanged;
-
     public int fontSize = 16;
     string mText = "";
 
@@ -119,7 +90,6 @@ public class UILabel : UIWidget
             string v = value ?? "";
             if (v == mText) return;
             mText = v;
-            if (onTextChanged != null) onTextChanged(this);
         }
     }
 
@@ -136,26 +106,12 @@ public class UILabel : UIWidget
 
 public class UIPanel : UIRect
 {
-    float mAlpha = 1f;
-    public int depth;
-    public int sortingOrder;
     public bool widgetsAreStatic;
     public Vector4 baseClipRegion = new Vector4(0f, 0f, 300f, 200f);
-
-    public override float alpha
-    {
-        get { return mAlpha; }
-        set { mAlpha = Mathf.Clamp01(value); }
-    }
 
     public float width
     {
         get { return baseClipRegion.z; }
-    }
-
-    public float height
-    {
-        get { return baseClipRegion.w; }
     }
 
     public Vector3[] GetSides(Transform relativeTo)
@@ -182,7 +138,6 @@ public class UIPanel : UIRect
 
 public class UIRoot : MonoBehaviour
 {
-    public int manualHeight = 720;
 }
 
 public class UIAnchor : MonoBehaviour

@@ -46,19 +46,16 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
         public static float timeSinceLevelLoad { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static int frameCount { get; internal set; }
+        internal static int frameCount;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float timeScale { get; set; } = 1f;
 
         internal static void Reset()
         {
-            deltaTime = unscaledDeltaTime = time = timeSinceLevelLoad = realtimeSinceStartup = 0f;
+            deltaTime = time = timeSinceLevelLoad = realtimeSinceStartup = 0f;
             frameCount = 0;
-            timeScale = 1f;
         }
     }
 
@@ -146,7 +143,6 @@ namespace UnityEngine
         public static void Log(object message) { Console.Out.WriteLine(message); }
         public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + message); }
         public static void LogError(object message) { Console.Out.WriteLine("Error: " + message); }
-        public static void LogException(Exception exception) { Console.Out.WriteLine("Exception: " + exception); }
     }
 
     public class TextAsset : Object

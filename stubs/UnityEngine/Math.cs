@@ -13,7 +13,6 @@ namespace UnityEngine
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static int Min(int a, int b) { return a < b ? a : b; }
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
-        public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
         public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
         public static float Round(float f) { return (float)Math.Round(f); }
@@ -22,10 +21,6 @@ namespace UnityEngine
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static float Exp(float f) { return (float)Math.Exp(f); }
         internal static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-        public static float Floor(float f) { return (float)Math.Floor(f); }
-        public static float Sin(float f) { return (float)Math.Sin(f); }
-        public static float Cos(float f) { return (float)Math.Cos(f); }
-        public const float PI = (float)Math.PI;
 
         public static bool Approximately(float a, float b)
         {
@@ -36,8 +31,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
-
-        public static int seed { set { rng = new System.Random(value); } }
 
         public static int Range(int min, int max) { return min >= max ? min : rng.Next(min, max); }
 

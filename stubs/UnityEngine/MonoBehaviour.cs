@@ -99,7 +99,7 @@ namespace UnityEngine
                 }
                 catch (Exception e)
                 {
-                    Debug.LogException(e);
+                    Debug.LogError(e);
                     done = true;
                     break;
                 }
@@ -169,8 +169,7 @@ namespace UnityEngine
         {
             EndOfFrame();
             Time.frameCount++;
-            Time.unscaledDeltaTime = deltaTime;
-            Time.deltaTime = deltaTime * Time.timeScale;
+            Time.deltaTime = deltaTime;
             Time.time += Time.deltaTime;
             Time.timeSinceLevelLoad += Time.deltaTime;
             Time.realtimeSinceStartup += deltaTime;
@@ -275,7 +274,7 @@ namespace UnityEngine
                 }
                 catch (Exception e)
                 {
-                    Debug.LogException(e);
+                    Debug.LogError(e);
                 }
                 building = false;
                 foreach (MonoBehaviour m in behaviours.ToArray())
@@ -458,7 +457,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Debug.LogException(e.InnerException ?? e);
+                Debug.LogError(e.InnerException ?? e);
                 return null;
             }
         }

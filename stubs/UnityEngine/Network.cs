@@ -3,7 +3,7 @@
 // Bluetooth stand-in holds (Network.connectHook), else the attempt fails next frame. Packets (a join, a
 // leave, an RPC for the view of the same object name) go out through Network.sendHook to every linked
 // device and come in through Network.Deliver. A client's RPC reaches the server only; buffered RPCs are
-// not replayed to later joiners. RPC calls are observable through NetworkView.rpcSent / rpcSentToPlayer.
+// not replayed to later joiners. RPC calls are observable through NetworkView.rpcSent.
 using System;
 using System.Collections.Generic;
 
@@ -117,7 +117,6 @@ namespace UnityEngine
     public class NetworkView : Behaviour
     {
         public static Action<NetworkView, string, RPCMode, object[]> rpcSent;
-        public static Action<NetworkView, string, NetworkPlayer, object[]> rpcSentToPlayer;
 
         public void RPC(string name, RPCMode mode, params object[] args)
         {
@@ -134,7 +133,6 @@ namespace UnityEngine
 
         public void RPC(string name, NetworkPlayer target, params object[] args)
         {
-            if (rpcSentToPlayer != null) rpcSentToPlayer(this, name, target, args);
             if (target.guid == Network.player.guid) Receive(name, args);
             else if (Network.isServer || Network.isClient) Network.Send("rpc", target.guid, gameObject.name, name, args);
         }
