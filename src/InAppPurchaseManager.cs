@@ -214,6 +214,7 @@ public class InAppPurchaseManager : MonoBehaviour
                 // aksing for a specific day
                 // as "lastdailybonus"
                 string lastBonusString = BetterPrefs.GetString(AppData.Prefs.LastDailyBonus, currentTime.ToString());
+                BetterPrefs.SetString(AppData.Prefs.LastDailyBonus, lastBonusString, true);
                 string lastBonusString_local = currentTime.ToString();
                 if( PlayerPrefs.GetString("lastBonusString_local") != null && PlayerPrefs.GetString("lastBonusString_local").Length > 0)
                 {

@@ -143,6 +143,8 @@ public class MenuTests
     public void PushRegistrationIsStoredAndKeptOnTheNextStart()
     {
         Start();
+        // The push plugin gave the start a device token to register.
+        Assert.True(BetterPrefs.GetBool(AppData.Prefs.RegisteredPush));
         GameObject manager = Find("App42 Manager");
         for (int start = 0; start < 2; start++)
         {
@@ -210,7 +212,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void BuiltInDeckStaysUntilAnotherIsDownloaded()
+    public void AnotherDeckIsDownloadedStoredAndSelected()
     {
         Start();
         Tap("Settings");
@@ -223,12 +225,16 @@ public class MenuTests
         Assert.Equal("Nessuna connessione a internet", UIElements.Toasts[1].text);
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Tap("Download");
-        Assert.StartsWith("Errore nel download", UIElements.Toasts[1].text);
-        BetterPrefs.SetString(AppData.Prefs.Deck, "Francesi");
+        Assert.Equal("Download completato", UIElements.Toasts[1].text);
+        Assert.Equal("Napoletane;francesi;", BetterPrefs.GetString(AppData.Prefs.DownloadedDecks, ""));
+        Assert.Equal("Francesi", BetterPrefs.GetString(AppData.Prefs.Deck, ""));
+        // The store's bundle holds no art: the game's own deck is dealt.
         Assert.Equal("Napoletane", DeckSelection.SelectedDeckPrefab.name);
         Tap("Decks/0");
         Assert.Null(Find("Download"));
         Assert.Equal("Napoletane", BetterPrefs.GetString(AppData.Prefs.Deck, ""));
+        Tap("Decks/1");
+        Assert.Equal("Francesi", BetterPrefs.GetString(AppData.Prefs.Deck, ""));
     }
 
     [Fact]

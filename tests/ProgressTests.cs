@@ -282,11 +282,26 @@ public class ProgressTests
     }
 
     [Fact]
+    public void DailyBonusIsGivenAtStartOnceADay()
+    {
+        Start();
+        Assert.Equal(10000, Credit);
+        // Two days later: each date the first start noted is two days old.
+        string twoDaysAgo = DateTime.Now.AddDays(-2).ToString();
+        foreach (string key in new[] { AppData.Prefs.LastDailyBonus, "lastBonusString_local" })
+            if (PlayerPrefs.GetString(key) != "")
+                PlayerPrefs.SetString(key, twoDaysAgo);
+        Start(again: true);
+        Assert.Equal(11000, Credit);
+        Assert.Equal("Credito bonus: +1000€", Text("Popups/Landscape/Toast"));
+        Start(again: true);
+        Assert.Equal(11000, Credit);
+    }
+
+    [Fact]
     public void CreditRules()
     {
         Start();
-        // No time server answers: no daily bonus.
-        Assert.Equal("-", BetterPrefs.GetString(AppData.Prefs.LastDailyBonus, "-"));
         SignIn();
 
         // A paid purchase (only a test can have one) and a watched video add to the credit, and the

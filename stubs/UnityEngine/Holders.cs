@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): rendering, audio, input, screen, camera, colliders, web,
 // Android bridge, attributes and enums. Plain holders: they keep what is set, nothing is pressed, drawn,
-// played or downloaded, and there is no device and no connection.
+// played or downloaded, and there is no device and no connection (web requests for the game's own
+// services and calls on its push plugin go to their in-process stand-ins).
 using System;
 using System.Collections.Generic;
 
@@ -193,16 +194,20 @@ namespace UnityEngine
         public static string LayerToName(int layer) { return layer >= 0 && layer < names.Count ? names[layer] : ""; }
     }
 
-    // No download ever happens: every request is done at once and reports an error.
+    // No download ever happens: every request is done at once. The game's time service and deck store
+    // answer in-process (stubs/WebServices); every other address reports an error.
     public class WWW
     {
-        public WWW(string url) { }
+        readonly string mError, mText;
+        readonly AssetBundle mBundle;
+
+        public WWW(string url) { mError = WebServices.Request(url, out mText, out mBundle); }
 
         public bool isDone { get { return true; } }
-        public string error { get { return "Couldn't resolve host: no network in this stand-in"; } }
-        public string text { get { return ""; } }
+        public string error { get { return mError; } }
+        public string text { get { return mText; } }
         public Texture2D texture { get { return null; } }
-        public AssetBundle assetBundle { get { return null; } }
+        public AssetBundle assetBundle { get { return mBundle; } }
 
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
     }
@@ -212,21 +217,28 @@ namespace UnityEngine
         public Object Load(string name) { return null; }
     }
 
-    // Inert Java bridge: calls do nothing; a call answering an object answers an inert object, a string "".
+    // Inert Java bridge: calls do nothing; a call answering an object answers an inert object of the same
+    // class, a string "". Calls on the App42 push plugin's objects go to its stand-in (stubs/App42).
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { }
+        readonly string className;
 
-        static T Inert<T>()
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
+
+        T Inert<T>()
         {
             if (typeof(T) == typeof(string)) return (T)(object)"";
-            if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject("");
+            if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(className);
             return default(T);
         }
 
         public T GetStatic<T>(string fieldName) { return Inert<T>(); }
         public T CallStatic<T>(string methodName, params object[] args) { return Inert<T>(); }
-        public void Call(string methodName, params object[] args) { }
+
+        public void Call(string methodName, params object[] args)
+        {
+            if (className == App42PushPlugin.ClassName) App42PushPlugin.Call(methodName, args);
+        }
         public void Dispose() { }
     }
 
