@@ -908,9 +908,9 @@ public class AppWarpManager : BetterMonoBehaviour
 
         if (UIManager.gameLoaded)
         {
-            // If no game of the match has finished, the credit is restored from the backup, here
-            // and in storage.
-            if (GameRefereeHelper.instance != null && GameRefereeHelper.instance.numberOfGames == 0)
+            // If the entry fee was taken (the match is past its initial setup) and no game of the
+            // match has finished, the credit is restored from the backup, here and in storage.
+            if (GameRefereeHelper.instance != null && GameRefereeHelper.instance.numberOfGames == 0 && GameRefereeHelper.instance.currentPhase != sc_GameReferee.GamePhases.InitialSetup)
             {
                 BetterPrefs.SetInt(AppData.Prefs.Credit_Normal, BetterPrefs.GetInt(AppData.Prefs.BackupCredit, 0), true);
                 App42Manager.SendSingleStatToStorage(AppData.Prefs.Credit_Normal, BetterPrefs.GetInt(AppData.Prefs.BackupCredit, 0));

@@ -18,10 +18,10 @@ public class sc_Button_BackToMainMenu : MonoBehaviour {
     /// </summary>
     void OnClick() {
 
-        //If no game was played restore the backup credit, else give back the dealer's bet to a local dealer
+        //If no game was played restore the backup credit (unless the match is still in its initial setup, before the entry fee was taken), else give back the dealer's bet to a local dealer
         if (gameReferee.gameType != sc_GameReferee.GameType.BlueTooth) {
             int credit = BetterPrefs.GetInt(AppData.Prefs.Credit_Normal, 10000);
-            if (gameReferee.numberOfGames == 0) {
+            if (gameReferee.numberOfGames == 0 && gameReferee.currentPhase != sc_GameReferee.GamePhases.InitialSetup) {
                 BetterPrefs.SetInt(AppData.Prefs.Credit_Normal, BetterPrefs.GetInt(AppData.Prefs.BackupCredit, 0), true);
                 App42Manager.SendSingleStatToStorage(AppData.Prefs.Credit_Normal, BetterPrefs.GetInt(AppData.Prefs.BackupCredit, 0));
             }

@@ -271,6 +271,39 @@ public class OnlineTests
         Assert.Equal(new[] { Me + " STAY HIT", Me + " CURR_PLAYER -" }, sent.Skip(sent.Count - 2));
     }
 
+    static int Credit
+    {
+        get { return BetterPrefs.GetInt(AppData.Prefs.Credit_Normal, 10000); }
+    }
+
+    [Fact]
+    public void LeavingAWaitingRoomKeepsTheCreditAndLeavingAfterInitializeRestoresTheBackup()
+    {
+        // No fee is taken before the server's INITIALIZE: leaving the room, or a dropped
+        // connection, keeps the credit.
+        Start();
+        Join();
+        Tap("Settings");
+        Tap("Leave");
+        Assert.Equal(10000, Credit);
+        Start();
+        Join();
+        WarpClient.ServerDropConnection(Me);
+        Frames(1f);
+        Runner.Frames(1, 45f);
+        Frames(1f);
+        Assert.False(UIManager.gameLoaded);
+        Assert.Equal(10000, Credit);
+
+        Start();
+        Join();
+        Deal(14, 13, "bob");
+        Assert.Equal(9000, Credit);
+        Tap("Settings");
+        Tap("Leave");
+        Assert.Equal(10000, Credit);
+    }
+
     static string Invite(string name)
     {
         return "{\"id\":\"" + name.ToLowerInvariant() + "\",\"numberOfPlayers\":2,\"friends\":false,\"name\":\"" + name + "\",\"pic\":\"-\"}";
