@@ -336,15 +336,23 @@ public class UIElements
     }
 
     /// <summary>
-    /// Clears only what depends on the popup root. ShareInputs, ShareToggles, Confirmations,
-    /// InvitePopups, Errors, TournamentPopups and SpinnersText are also built from Popups but stay
-    /// cached, so they keep pointing at the old root.
+    /// Clears only what depends on the popup root: Popups and every lookup built from it
+    /// (ShareInputs, ShareToggles, Confirmations, InvitePopups, Errors, TournamentPopups and the
+    /// spinners' texts and cancel buttons too), so the next access finds them under the new root.
     /// </summary>
     public static void ResetPopupRoot() {
         _Popups = null;
         _Spinners = null;
         _PopupsTween = null;
         _Toasts = null;
+        _ShareInputs = null;
+        _ShareToggles = null;
+        _Confirmations = null;
+        _InvitePopups = null;
+        _Errors = null;
+        _TournamentPopups = null;
+        _SpinnersText = null;
+        _SpinnersCancel = null;
     }
 
     public static Transform Popups

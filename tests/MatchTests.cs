@@ -187,6 +187,22 @@ public class MatchTests : IDisposable
         Assert.Equal(4, Players.players.Count);
     }
 
+    [Fact]
+    public void ASpinnerShownInAMatchIsShownAndHiddenAgainBackInTheMenu()
+    {
+        StartMatch("2");
+        UIManager.ShowSpinner();
+        UIManager.HideSpinner(true);
+        Assert.True(Runner.Click("Settings"));
+        Runner.Frames(2, Dt);
+        Assert.True(Runner.Click("Leave"));
+        Runner.Frames(2, Dt);
+        UIManager.ShowSpinner(null, "Attendere");
+        Assert.Equal("Attendere", UIElements.SpinnersText[1].text);
+        UIManager.HideSpinner();
+        Assert.False(UIManager.ShowingSpinner);
+    }
+
     // A deck ID lists the cards from the top, by number (suit * 10 + symbol).
     private static string DeckID(params int[] top)
     {
