@@ -92,7 +92,12 @@ namespace Host
                 if (button.isEnabled && !OffScreen(button.transform, offScreen))
                     taps.Add(TapName(button.gameObject));
             }
-            if (Settled(buttons, string.Join(", ", taps), now, flush) && !flush)
+            // A set that comes back after any change, however short (the move buttons hide while a
+            // hit card is dealt), is listed again: it may be tapped again.
+            string set = string.Join(", ", taps);
+            if (set != buttons.text)
+                buttons.printed = null;
+            if (Settled(buttons, set, now, flush) && !flush)
                 Console.WriteLine("[buttons] " + (buttons.text.Length > 0 ? buttons.text : "(none)"));
         }
 

@@ -111,6 +111,27 @@ public class MatchTests : IDisposable
     }
 
     [Fact]
+    public void AfterAHitTheConsoleListsTheMoveButtonsAgain()
+    {
+        // Two players; the human plays first and holds Aces and Twos, so a hit keeps his turn.
+        Assert.True(Runner.Click("Slider=0"));
+        Runner.Frames(1, Dt);
+        StartMatch("2", () => BeforeHuman);
+        Referee.deck.Reset(DeckID(0, 10, 20, 30, 1, 11, 21, 31));
+        Until(() => Shows("Fiche_Min"));
+        Assert.True(Runner.Click("Fiche_Low"));
+        Runner.Frames(1, Dt);
+        Assert.True(Runner.Click("Confirm"));
+        Until(() => Shows("Hit"));
+        Runner.Frames(60, 1f / 60f);
+
+        // The buttons hide while the hit card is dealt, for less than the console waits to list them.
+        string log = MenuTests.Logged(() => Runner.Click("Hit"), () => Runner.Frames(90, 1f / 60f));
+        Assert.Equal(2, Players.GetPlayerPool(Human.name).cards.Count);
+        Assert.Contains("[buttons] Settings, Hit, Stand", log);
+    }
+
+    [Fact]
     public void AFourPlayerMatchRunsToItsPopupAndTheStoredCreditIsWhatThePopupShows()
     {
         StartMatch("2");

@@ -57,7 +57,7 @@ public class MenuTests
         return view != null && (bool)view.GetType().GetField("visible", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
     }
 
-    static string Logged(params Action[] actions)
+    internal static string Logged(params Action[] actions)
     {
         TextWriter stdout = Console.Out;
         StringWriter log = new StringWriter();
