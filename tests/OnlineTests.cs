@@ -271,11 +271,6 @@ public class OnlineTests
         Assert.Equal(new[] { Me + " STAY HIT", Me + " CURR_PLAYER -" }, sent.Skip(sent.Count - 2));
     }
 
-    static int Credit
-    {
-        get { return BetterPrefs.GetInt(AppData.Prefs.Credit_Normal, 10000); }
-    }
-
     [Fact]
     public void LeavingAWaitingRoomKeepsTheCreditAndLeavingAfterInitializeRestoresTheBackup()
     {
@@ -285,7 +280,7 @@ public class OnlineTests
         Join();
         Tap("Settings");
         Tap("Leave");
-        Assert.Equal(10000, Credit);
+        Assert.Equal(10000, ProgressTests.Credit);
         Start();
         Join();
         WarpClient.ServerDropConnection(Me);
@@ -293,15 +288,15 @@ public class OnlineTests
         Runner.Frames(1, 45f);
         Frames(1f);
         Assert.False(UIManager.gameLoaded);
-        Assert.Equal(10000, Credit);
+        Assert.Equal(10000, ProgressTests.Credit);
 
         Start();
         Join();
         Deal(14, 13, "bob");
-        Assert.Equal(9000, Credit);
+        Assert.Equal(9000, ProgressTests.Credit);
         Tap("Settings");
         Tap("Leave");
-        Assert.Equal(10000, Credit);
+        Assert.Equal(10000, ProgressTests.Credit);
     }
 
     static string Invite(string name)

@@ -16,7 +16,7 @@ public class ProgressTests
 {
     static Statistics Stats { get { return StatisticsManager.MyStatistics; } }
 
-    static int Credit { get { return BetterPrefs.GetInt(AppData.Prefs.Credit_Normal, 10000); } }
+    internal static int Credit { get { return BetterPrefs.GetInt(AppData.Prefs.Credit_Normal, 10000); } }
 
     static void Frames(float seconds)
     {
