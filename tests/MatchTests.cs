@@ -153,10 +153,12 @@ public class MatchTests : IDisposable
         Assert.Equal(credit.ToString("N", ScoreFormatter.SCORE_FORMAT), popup.Find("TotalCredit").GetComponent<UILabel>().text);
         Transform gain = popup.Find("MoneyWon") ?? popup.Find("MoneyLost");
         Assert.Equal((credit - 10000).ToString("N", ScoreFormatter.SCORE_FORMAT), gain.GetComponent<UILabel>().text);
+        // A human dealer out of money may still hold a pot below the minimum: Menu pays it back.
+        int pot = Human.isDealer ? Human.currentBet : 0;
         Assert.True(Runner.Click("Menu"));
         Runner.Frames(2, Dt);
         Assert.Null(GameObject.Find("MainGame"));
-        Assert.Equal(credit, Credit);
+        Assert.Equal(credit + pot, Credit);
     }
 
     [Fact]
@@ -186,9 +188,11 @@ public class MatchTests : IDisposable
         Runner.Frames(2, Dt);
         Assert.Equal(9000 + money + pot, Credit);
 
-        // From the menu again; the human runs out of money and loses; replay starts over.
+        // From the menu again; the human runs out of money and loses; replay starts over. Every
+        // player is dealt a Three, so no CPU player stakes enough to leave after one hand.
         int kept = Credit;
         StartMatch("2");
+        Referee.deck.Reset(DeckID(5, 15, 25, 35));
         Assert.Equal(kept - 1000, Credit);
         Until(() =>
         {
@@ -273,7 +277,9 @@ public class MatchTests : IDisposable
     [Fact]
     public void WhenTheDeckRunsOutTheDiscardsComeBackAndTheNextHandHasAFreshDeck()
     {
-        StartMatch("3");
+        // The human deals: only his pot is at stake, the money he keeps stays above the minimum
+        // bet, so the match outlasts its first hand.
+        StartMatch("3", () => Human);
         Until(() => At(Phase.Playing, Hand.MoveSetup));
         sc_CardPool deck = Referee.deck.cardPool;
         while (deck.cards.Count > 0)
