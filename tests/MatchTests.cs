@@ -113,7 +113,8 @@ public class MatchTests : IDisposable
     [Fact]
     public void AfterAHitTheConsoleListsTheMoveButtonsAgain()
     {
-        // Two players; the human plays first and holds Aces and Twos, so a hit keeps his turn.
+        // Two players; the human plays first and the top cards are Fanti and Cavalli (half a point
+        // each), so a hit keeps his turn.
         Assert.True(Runner.Click("Slider=0"));
         Runner.Frames(1, Dt);
         StartMatch("2", () => BeforeHuman);
