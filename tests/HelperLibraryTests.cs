@@ -17,13 +17,22 @@ public class HelperLibraryTests
         Assert.True(IOHelper.CreateFolder(dir));
         string bin = Path.Combine(dir, "data.bin");
         Assert.True(IOHelper.SerializeClass(new List<string> { "coppe", "denari" }, bin));
-        Assert.Equal(new List<string> { "coppe", "denari" }, (List<string>)IOHelper.DeserializeClass(bin));
+        Assert.Equal(new List<string> { "coppe", "denari" }, (List<string>)IOHelper.DeserializeClass(bin, typeof(List<string>)));
 
         string csv = Path.Combine(dir, "stats.csv");
         IOHelper.WriteCSVFile(csv, new[] { 1, 0, 5 }, false);
         IOHelper.WriteCSVFile(csv, new[] { 0, 1, 7 }, true);
         Assert.Equal("1;0;5;\r\n0;1;7;", File.ReadAllText(csv));
         Directory.Delete(dir, true);
+    }
+
+    [Fact]
+    public void IOHelperRefusesAFileHoldingAnotherTypeThanAskedFor()
+    {
+        string bin = Path.Combine(Path.GetTempPath(), "iohelper-" + Guid.NewGuid() + ".bin");
+        Assert.True(IOHelper.SerializeClass(new System.Collections.ArrayList { "coppe", 7 }, bin));
+        Assert.Throws<System.Runtime.Serialization.SerializationException>(() => IOHelper.DeserializeClass(bin, typeof(List<string>)));
+        File.Delete(bin);
     }
 
     [Fact]

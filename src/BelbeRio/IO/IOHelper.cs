@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 namespace BelbeRio.IO
@@ -76,13 +78,14 @@ namespace BelbeRio.IO
             return success;
         }
 
-        public static object DeserializeClass(string path)
+        public static object DeserializeClass(string path, Type type)
         {
             FileStream loadClassStream = new FileStream(path, FileMode.Open);
             object c = null;
             try
             {
                 BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Binder = new ExpectedTypesBinder(type);
                 c = formatter.Deserialize(loadClassStream);
             }
             catch (SerializationException)
@@ -108,6 +111,36 @@ namespace BelbeRio.IO
                 File.WriteAllText(path, output);
             else
                 File.AppendAllText(path, "\r\n" + output);
+        }
+
+        // Lets the formatter build only the type asked for and the types its fields are made of
+        private class ExpectedTypesBinder : SerializationBinder
+        {
+            private HashSet<Type> expected = new HashSet<Type>();
+
+            public ExpectedTypesBinder(Type type)
+            {
+                Add(type);
+            }
+
+            private void Add(Type type)
+            {
+                if (type == null || !expected.Add(type))
+                    return;
+                Add(type.GetElementType());
+                for (Type t = type; t != null; t = t.BaseType)
+                    foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!field.IsNotSerialized)
+                            Add(field.FieldType);
+            }
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !expected.Contains(type))
+                    throw new SerializationException("Unexpected type " + typeName);
+                return type;
+            }
         }
     }
 }
