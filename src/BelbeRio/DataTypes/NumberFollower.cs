@@ -95,6 +95,7 @@ namespace BelbeRio.DataTypes {
 
         public void ClampToTarget(int target) {
             this.targetValue_ = target;
+            this.lastTargetValue = target;
             this.currentValue = targetValue_;
         }
 
