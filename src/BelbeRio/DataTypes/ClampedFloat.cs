@@ -100,9 +100,9 @@ namespace BelbeRio.DataTypes
 
         public static bool operator ==(ClampedFloat a, ClampedFloat b)
         {
-            if(a._value == b._value)
-                return true;
-            return false;
+            if(ReferenceEquals(a, null))
+                return ReferenceEquals(b, null);
+            return a.Equals(b);
         }
 
         public static bool operator !=(ClampedFloat a, ClampedFloat b)
@@ -112,6 +112,7 @@ namespace BelbeRio.DataTypes
 
         public static ClampedFloat operator +(ClampedFloat cf, float v)
         {
+            cf = new ClampedFloat(cf._minValue, cf._maxValue, cf._value);
             cf.AddDelta(v);
             return cf;
         }
