@@ -244,6 +244,7 @@ namespace BelbeRio.DataTypes
             clampedFloat.Value = clampedFloat.Min;
             _currentStatus = Status.Left;
             _previousStatus = Status.Left;
+            go = false;
         }
     }
 }
