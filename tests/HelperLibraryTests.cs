@@ -44,6 +44,12 @@ public class HelperLibraryTests
         Assert.Equal(0f, (float)f);
         f.Min = 2f;
         Assert.Equal(2f, f.Value);
+        ClampedFloat g = f + 3;
+        Assert.Equal(2f, f.Value);
+        Assert.Equal(5f, g.Value);
+        Assert.False(f == null);
+        Assert.True(f != null);
+        Assert.False(new ClampedFloat(0f, 10f, 4f) == new ClampedFloat(0f, 5f, 4f));
     }
 
     [Fact]
@@ -56,6 +62,13 @@ public class HelperLibraryTests
         Assert.Equal(1f, b.Value);
         Assert.True(b.Go());
         for (int i = 0; i < 20; i++) b.Update(0.1f);
+        Assert.Equal(BouncyFloat.Status.Left, b.currentStatus);
+        Assert.Equal(0f, b.Value);
+        Assert.True(b.Go());
+        b.Update(0.1f);
+        b.Update(0.1f);
+        b.Reset();
+        b.Update(0.1f);
         Assert.Equal(BouncyFloat.Status.Left, b.currentStatus);
         Assert.Equal(0f, b.Value);
         Assert.False(new BouncyFloat(0f, 1f, 0f, 0f, 0f, false).Go());
@@ -77,6 +90,10 @@ public class HelperLibraryTests
         n.targetValue = 40;
         n.ClampToTarget();
         Assert.Equal(40, n.Value);
+        n.targetValue = 700;
+        n.ClampToTarget(0);
+        n.targetValue = 700;
+        Assert.Equal(700, n.targetValue);
     }
 
     [Fact]
