@@ -134,9 +134,9 @@ public static class Players {
             }
         }
 
-        //If current_ the player is, sets current_ to the next one based on the removed player's play order
+        //If current_ the player is, sets current_ to the next one based on the removed player's play order (the first one after the last)
         if (current_ == player)
-            current_ = GetPlayerWithPlayOrder(lastPlayOrder);
+            current_ = GetPlayerWithPlayOrder(lastPlayOrder > players_.Count ? 1 : lastPlayOrder);
 
 
     }

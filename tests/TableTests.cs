@@ -160,6 +160,15 @@ public class TableTests
         // The empty seat is skipped when the ring is walked again.
         Players.SetDealer(p[1], false);
         Assert.Equal(new[] { 2, 3, 1 }, new[] { p[0].playOrder, p[1].playOrder, p[3].playOrder });
+
+        // The dealer, last in play order, leaves on his turn: the turn goes round to the first.
+        Players.NextPlayer();
+        Players.NextPlayer();
+        Assert.Same(p[1], Players.current);
+        Players.RemovePlayerFromPlay(p[1]);
+        Assert.Same(p[3], Players.current);
+        Players.NextPlayer();
+        Assert.Same(p[0], Players.current);
         Players.ClearPlayerSeats();
     }
 }
