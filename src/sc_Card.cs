@@ -106,11 +106,11 @@ public class sc_Card : MonoBehaviour
                     // build up.
                     animationCounter = -1f;
                     transform.localScale = new Vector3(originalScale, transform.localScale.y, transform.localScale.z);
-                    // Only the two Flipping states reach this point, so anything other than
-                    // FlippingToCovered ends as Visible.
+                    // A Flipping state ends as its target; an immediate flip during the animation
+                    // has already set the final status, which is kept.
                     if (currentStatus == CardStatus.FlippingToCovered)
                         currentStatus = CardStatus.Covered;
-                    else
+                    else if (currentStatus == CardStatus.FlippingToVisible)
                         currentStatus = CardStatus.Visible;
                 }
             }

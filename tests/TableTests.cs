@@ -85,10 +85,16 @@ public class TableTests
         hand.AddCard(deck.cardPool.GetFirstCard(), false, true, 0f);
         hand.AddCard(deck.cardPool.GetFirstCard(), false, true, 0f);
         Assert.Equal(38, deck.cardPool.cards.Count);
+        // A card still turning face up as the deck is rebuilt is turned down at once and stays so.
+        sc_Card turning = deck.cardPool.GetFirstCard();
+        turning.Flip();
 
         deck.Reset(id);
         Assert.Empty(hand.cards);
         Assert.Equal(id, PoolID(deck.cardPool));
+        while (!turning.HasFinishedFlippingAnimation)
+            EngineLoop.Step(0.1f);
+        Assert.False(turning.transform.Find("Foreground").GetComponent<SpriteRenderer>().enabled);
         Assert.All(deck.cards, c => Assert.Equal(sc_Card.CardStatus.Covered, c.currentStatus));
 
         // The server's deck is a JSON array of card numbers.
