@@ -947,10 +947,10 @@ public class sc_GameReferee : MonoBehaviour {
 				CheckIfPlayersMustLeave( out dealerLeftOnline );
 
 				
-				// When the server's dealer differs from the local one, dealerChange is set. This
-				// sends the flow through DeckSetup.
+				// When the server's dealer differs from the local one, dealerChange is set to the
+				// server's dealer. This sends the flow through DeckSetup.
 				if (server_.warpConnector.cache.newDealerID != Players.GetDealer().onlineID) {
-						dealerChange = Players.GetPlayerWithOnlineID(Players.GetDealer().onlineID);
+						dealerChange = Players.GetPlayerWithOnlineID(server_.warpConnector.cache.newDealerID);
 				}
 				
 				if(dealerLeftOnline || dealerChange != null) {

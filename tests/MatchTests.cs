@@ -276,6 +276,24 @@ public class MatchTests : IDisposable
     }
 
     [Fact]
+    public void AnOnlineHandCleanUpGivesTheDealToTheDealerTheServerNames()
+    {
+        StartMatch("2", () => Human);
+        foreach (Player p in Players.players)
+            p.onlineID = p.name;
+        Player next = BeforeHuman;
+        Until(() =>
+        {
+            PlayAllIn();
+            return Settled;
+        });
+        Referee.server_.warpConnector.cache.newDealerID = next.onlineID;
+        Referee.ForceHandPhase(Hand.HandCleanUp_online);
+        Until(() => Referee.numberOfGames == 1 && At(Phase.Playing, Hand.MoveSetup));
+        Assert.Same(next, Players.GetDealer());
+    }
+
+    [Fact]
     public void WhenTheDeckRunsOutTheDiscardsComeBackAndTheNextHandHasAFreshDeck()
     {
         // The human deals: only his pot is at stake, the money he keeps stays above the minimum
