@@ -61,9 +61,9 @@ public class Player {
     }
     /// <summary>
     /// A bet is taken only if uncommitted money covers it (unless allowNegativeMoney is set) and
-    /// the total of the non-dealer bets stays within the dealer's currentBet. Example: with the
-    /// dealer at 1000 and others at 900, a 200 bet is refused with no message. Throws if there is
-    /// no dealer.
+    /// the total of the non-dealer bets stays within the dealer's currentBet (the dealer's own bet
+    /// has no such limit). Example: with the dealer at 1000 and others at 900, a 200 bet is refused
+    /// with no message. Throws if there is no dealer.
     /// </summary>
     public void PlaceBet(Rules.BetValues betValue, sc_ChipsManager chipManager, float chipDelay, bool allowNegativeMoney)
     {
@@ -77,7 +77,7 @@ public class Player {
                     totalBets += Players.players[i].currentBet;
                 }
             }
-            if (totalBets + Rules.GetBetValue(betValue, this) <= Players.GetDealer().currentBet)
+            if (isDealer || totalBets + Rules.GetBetValue(betValue, this) <= Players.GetDealer().currentBet)
             {
                 // The dealer's bet is counted, but no chips are shown for it.
                 if (chipManager != null && !isDealer)

@@ -110,7 +110,10 @@ public class RulesTests
     [Fact]
     public void ABetNeedsUncommittedMoneyAndStaysWithinTheDealersBank()
     {
-        dealer.currentBet = 50;
+        // The dealer's own bet is the bank: only his money limits it.
+        dealer.PlaceBet(Rules.BetValues.Mid, null);
+        dealer.PlaceBet(Rules.BetValues.Low, null);
+        Assert.Equal(50, dealer.currentBet);
         player.money = 45;
         player.PlaceBet(Rules.BetValues.Low, null);
         player.PlaceBet(Rules.BetValues.Low, null);
