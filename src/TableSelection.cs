@@ -119,6 +119,7 @@ public class TableSelection : MonoBehaviour {
                     if (updateCount > 10)
                     {
                         BetterPrefs.SetString(AppData.Prefs.Table, TableFromTransformName(obj.name), true);
+                        selectedTableName = TableFromTransformName(obj.name);
                         if (GoogleAnalyticsV3.instance != null)
                             GoogleAnalyticsV3.instance.LogEvent("Settings", "Table", TableFromTransformName(obj.name), 0);
                     }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -211,6 +212,26 @@ public class MatchTests : IDisposable
         Until(() => Referee.currentPhase == Phase.Playing);
         Assert.Equal(kept - 2000, Credit);
         Assert.Equal(4, Players.players.Count);
+    }
+
+    [Fact]
+    public void TheTableChosenInTheMenuIsTheOneTheGamesSettingsKeep()
+    {
+        // As a new process: no game loaded yet, no table chosen.
+        typeof(UIManager).GetField("gameLoaded_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        TableSelection.selectedTableName = string.Empty;
+        Runner.Start();
+        foreach (string tap in new[] { "Settings", "Graphic", "Tables/2", "Graphic Settings/Back", "Home" })
+        {
+            Runner.Frames(60, 1f / 60f);
+            Assert.True(Runner.Click(tap), tap);
+        }
+        Assert.Equal("table_purple", BetterPrefs.GetString(AppData.Prefs.Table, ""));
+        StartMatch("2");
+        Assert.True(Runner.Click("Settings"));
+        Runner.Frames(2, Dt);
+        Assert.True(Runner.Click("Resume"));
+        Assert.Equal("table_purple", BetterPrefs.GetString(AppData.Prefs.Table, ""));
     }
 
     [Fact]
