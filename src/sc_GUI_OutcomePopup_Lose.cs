@@ -19,6 +19,8 @@ public class sc_GUI_OutcomePopup_Lose : MonoBehaviour
 
 		bool creditBuyPopupAlreadyShown = false;
 
+		sc_GameReferee.GameType gameType;
+
 		System.Text.StringBuilder SB = new StringBuilder ();
 
 		// Use this for initialization
@@ -42,9 +44,8 @@ public class sc_GUI_OutcomePopup_Lose : MonoBehaviour
 				SB.Append (follower_Sballato.Value);
 				label_Sballato.text = SB.ToString ();
 
-				// Only the normal credit pool is read here, even after a Bluetooth match, and
-				// Show's value is overwritten each frame.
-				int playerCredit = BetterPrefs.GetInt (AppData.Prefs.Credit_Normal, 10000);
+				// The credit pool of the match that Show was given: Bluetooth has its own.
+				int playerCredit = BetterPrefs.GetInt (gameType == sc_GameReferee.GameType.BlueTooth ? AppData.Prefs.Credit_Bluetooth : AppData.Prefs.Credit_Normal, 10000);
 				label_totalCredit.text = playerCredit.ToString ("N", ScoreFormatter.SCORE_FORMAT);
 
 				// Replay is hidden when credit cannot cover another entry at the current stake.
@@ -58,6 +59,7 @@ public class sc_GUI_OutcomePopup_Lose : MonoBehaviour
 		{
 
 				gameObject.SetActive (true);
+				this.gameType = gameType;
 		
 				follower_setteEMezzo.targetValue = localPlayer.currentGameStats.setteEMezzo;
 				follower_Sballato.targetValue = localPlayer.currentGameStats.sballato;

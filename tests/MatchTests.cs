@@ -235,6 +235,17 @@ public class MatchTests : IDisposable
     }
 
     [Fact]
+    public void TheLosePopupOfABluetoothMatchKeepsShowingTheBluetoothCredit()
+    {
+        StartMatch("2");
+        BetterPrefs.SetInt(AppData.Prefs.Credit_Bluetooth, 4000);
+        sc_GUI_OutcomePopup_Lose popup = Referee.outcomePopup_lose_landscape;
+        popup.Show(Human, sc_GameReferee.GameType.BlueTooth, 2);
+        Runner.Frames(2, Dt);
+        Assert.Equal("4.000", popup.label_totalCredit.text);
+    }
+
+    [Fact]
     public void ASpinnerShownInAMatchIsShownAndHiddenAgainBackInTheMenu()
     {
         StartMatch("2");
