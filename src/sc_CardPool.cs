@@ -236,7 +236,7 @@ public class sc_CardPool : MonoBehaviour {
             case StackType.MainAndOthers:
                 if (cardCount == 0)
                 {
-                    if (screenResManager.currentMode == sc_ScreenResManager.ScreenMode.Portrait)
+                    if (screenResManager != null && screenResManager.currentMode == sc_ScreenResManager.ScreenMode.Portrait)
                         return new Vector3(mainAndOthers_MainCardOffset_portrait.x * card_width / sc_Deck.resetScale.x,
                                   mainAndOthers_MainCardOffset_portrait.y * card_height / sc_Deck.resetScale.y,
                                   0);       // X - we multiply the target offset by the card width, dividing it by the scaling factor of the card, as if we put a scaled deck prefab it wont scale the 2nd card to fit the offset
