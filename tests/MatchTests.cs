@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -214,6 +215,37 @@ public class MatchTests : IDisposable
     }
 
     [Fact]
+    public void TheTableChosenInTheMenuIsTheOneTheGamesSettingsKeep()
+    {
+        // As a new process: no game loaded yet, no table chosen.
+        typeof(UIManager).GetField("gameLoaded_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        TableSelection.selectedTableName = string.Empty;
+        Runner.Start();
+        foreach (string tap in new[] { "Settings", "Graphic", "Tables/2", "Graphic Settings/Back", "Home" })
+        {
+            Runner.Frames(60, 1f / 60f);
+            Assert.True(Runner.Click(tap), tap);
+        }
+        Assert.Equal("table_purple", BetterPrefs.GetString(AppData.Prefs.Table, ""));
+        StartMatch("2");
+        Assert.True(Runner.Click("Settings"));
+        Runner.Frames(2, Dt);
+        Assert.True(Runner.Click("Resume"));
+        Assert.Equal("table_purple", BetterPrefs.GetString(AppData.Prefs.Table, ""));
+    }
+
+    [Fact]
+    public void TheLosePopupOfABluetoothMatchKeepsShowingTheBluetoothCredit()
+    {
+        StartMatch("2");
+        BetterPrefs.SetInt(AppData.Prefs.Credit_Bluetooth, 4000);
+        sc_GUI_OutcomePopup_Lose popup = Referee.outcomePopup_lose_landscape;
+        popup.Show(Human, sc_GameReferee.GameType.BlueTooth, 2);
+        Runner.Frames(2, Dt);
+        Assert.Equal("4.000", popup.label_totalCredit.text);
+    }
+
+    [Fact]
     public void ASpinnerShownInAMatchIsShownAndHiddenAgainBackInTheMenu()
     {
         StartMatch("2");
@@ -273,6 +305,24 @@ public class MatchTests : IDisposable
         Assert.Equal(dealerMoney, dealer.money);
         Assert.Equal(300, human.currentBet);
         Assert.Equal(money - 300, human.money);
+    }
+
+    [Fact]
+    public void AnOnlineHandCleanUpGivesTheDealToTheDealerTheServerNames()
+    {
+        StartMatch("2", () => Human);
+        foreach (Player p in Players.players)
+            p.onlineID = p.name;
+        Player next = BeforeHuman;
+        Until(() =>
+        {
+            PlayAllIn();
+            return Settled;
+        });
+        Referee.server_.warpConnector.cache.newDealerID = next.onlineID;
+        Referee.ForceHandPhase(Hand.HandCleanUp_online);
+        Until(() => Referee.numberOfGames == 1 && At(Phase.Playing, Hand.MoveSetup));
+        Assert.Same(next, Players.GetDealer());
     }
 
     [Fact]

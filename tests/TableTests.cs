@@ -85,10 +85,16 @@ public class TableTests
         hand.AddCard(deck.cardPool.GetFirstCard(), false, true, 0f);
         hand.AddCard(deck.cardPool.GetFirstCard(), false, true, 0f);
         Assert.Equal(38, deck.cardPool.cards.Count);
+        // A card still turning face up as the deck is rebuilt is turned down at once and stays so.
+        sc_Card turning = deck.cardPool.GetFirstCard();
+        turning.Flip();
 
         deck.Reset(id);
         Assert.Empty(hand.cards);
         Assert.Equal(id, PoolID(deck.cardPool));
+        while (!turning.HasFinishedFlippingAnimation)
+            EngineLoop.Step(0.1f);
+        Assert.False(turning.transform.Find("Foreground").GetComponent<SpriteRenderer>().enabled);
         Assert.All(deck.cards, c => Assert.Equal(sc_Card.CardStatus.Covered, c.currentStatus));
 
         // The server's deck is a JSON array of card numbers.
@@ -160,6 +166,15 @@ public class TableTests
         // The empty seat is skipped when the ring is walked again.
         Players.SetDealer(p[1], false);
         Assert.Equal(new[] { 2, 3, 1 }, new[] { p[0].playOrder, p[1].playOrder, p[3].playOrder });
+
+        // The dealer, last in play order, leaves on his turn: the turn goes round to the first.
+        Players.NextPlayer();
+        Players.NextPlayer();
+        Assert.Same(p[1], Players.current);
+        Players.RemovePlayerFromPlay(p[1]);
+        Assert.Same(p[3], Players.current);
+        Players.NextPlayer();
+        Assert.Same(p[0], Players.current);
         Players.ClearPlayerSeats();
     }
 }
