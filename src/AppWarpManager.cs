@@ -488,8 +488,11 @@ public class AppWarpManager : BetterMonoBehaviour
         }
         catch (Exception)
         {
-            // A failed send ends the whole session.
-            ExplosiveDisconnection();
+            // A failed send ends the whole session when the user refused this invite. A refusal
+            // sent while the queue is being emptied (showNext false) does not, as
+            // ExplosiveDisconnection would refuse the same queued invites again.
+            if (showNext)
+                ExplosiveDisconnection();
         }
     }
 
