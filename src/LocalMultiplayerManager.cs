@@ -13,8 +13,9 @@ using UnityEngine;
 public class LocalMultiplayerManager : BetterMonoBehaviour<LocalMultiplayerManager>
 {
 	/// <summary>
-	/// Upper limit on how many times GotMessage re-queues early messages, so a client that never
-	/// gets a server does not retry forever.
+	/// Upper limit on how many times GotMessage re-queues early messages, and on how many rounds of
+	/// frames each one waits for the server, so a client that never gets a server does not retry
+	/// forever.
 	/// </summary>
 	const int MESSAGE_MAX_RETRY = 100;
 
@@ -385,9 +386,10 @@ public class LocalMultiplayerManager : BetterMonoBehaviour<LocalMultiplayerManag
 		LocalMultiplayerManager.Instance.Log("RPC - received message: " + moveData);
 		var data = JSON.Parse(moveData);
 
-		// Messages can arrive before _InitMatch has found the server. Each one is retried two
-		// frames later, up to MESSAGE_MAX_RETRY in total, and after that it is handled even with
-		// server still null.
+		// Messages can arrive before _InitMatch has found the server. Each one is retried once the
+		// server is found (two frames later at least, MESSAGE_MAX_RETRY rounds of two at most),
+		// up to MESSAGE_MAX_RETRY times in total, and after that it is handled even with server
+		// still null.
 		if (server == null && postponeCount < MESSAGE_MAX_RETRY)
 		{
 			// Messages that arrive early are postponed
@@ -430,7 +432,7 @@ public class LocalMultiplayerManager : BetterMonoBehaviour<LocalMultiplayerManag
 	IEnumerator _PostponeMessage(string msgData, int numOfFrames = 1)
 	{
 		int k = 0;
-		while (k < numOfFrames)
+		while (k < numOfFrames || server == null && k < numOfFrames * MESSAGE_MAX_RETRY)
 		{
 			yield return new WaitForEndOfFrame();
 			k++;
