@@ -615,6 +615,12 @@ public class LocalMultiplayerManager : BetterMonoBehaviour<LocalMultiplayerManag
 	void onBluetoothClientDisconnected(BluetoothDevice device)
 	{
 		LocalMultiplayerManager.Instance.Log("Event - onBluetoothClientDisconnected(): " + device.name);
+		connectedDevices.Remove(connectedDevices.FindLast(d => d.name == device.name));
+
+		foreach (LocalMultiplayerUI ui in LocalMultiplayerUI.Instances)
+		{
+			ui.updateUI = true;
+		}
 	}
 
 	void onBluetoothClientConnected(BluetoothDevice device)

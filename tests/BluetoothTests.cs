@@ -201,4 +201,31 @@ public class BluetoothTests
         Assert.Equal(new[] { "Host", "Phone" }, Players.players.Select(p => p.name));
         Assert.Equal(Player.PlayerType.LocalHuman, Players.GetPlayerWithName("Phone").playerType);
     }
+
+    [Fact]
+    public void APhoneThatLeavesTheLobbyLeavesTheHostsList()
+    {
+        Start();
+        BluetoothMultiplayerAndroid.deviceName = "Host";
+        phone = new Phone();
+        try
+        {
+            phone.Get("Host.Runner", "Start");
+            phone.Get("BluetoothMultiplayerAndroid", "deviceName", "Phone");
+            Tap("HostGame", false);
+            Tap("JoinGame", true);
+            Until(() => LocalMultiplayerManager.ConnectedPlayers == 2 && GameObject.Find("StartBTGame").GetComponent<UIButton>().isEnabled, "phone joined");
+
+            phone.Get("LocalMultiplayerManager", "Disconnect");
+            Until(() => Network.connections.Length == 0, "phone left");
+            Runner.Frames(10, Dt);
+            Assert.Equal(new[] { "Host" }, LocalMultiplayerManager.Instance.connectedDevices.Select(d => d.name));
+            Assert.False(GameObject.Find("StartBTGame").GetComponent<UIButton>().isEnabled);
+        }
+        finally
+        {
+            phone.Get("UnityEngine.EngineLoop", "Reset");
+            phone.Unload();
+        }
+    }
 }
