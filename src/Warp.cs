@@ -684,6 +684,7 @@ com.shephertz.app42.gaming.multiplayer.client.listener.TurnBasedRoomListener
                     return false;
                 }
                 break;
+            case Move.Type.STAY:
             case Move.Type.CURR_PLAYER:
                 if (Players.GetPlayerWithOnlineID(msgData.sender_id) == null)
                 {
@@ -691,7 +692,7 @@ com.shephertz.app42.gaming.multiplayer.client.listener.TurnBasedRoomListener
                 }
                 break;
             case Move.Type.ASK_CARD:
-                if (sc_GameReferee.onlineHold_cardMove)
+                if (sc_GameReferee.onlineHold_cardMove || Players.GetPlayerWithOnlineID(msgData.sender_id) == null)
                 {
                     return false;
                 }

@@ -187,8 +187,11 @@ public class OnlineTests
         string early = Move("CURR_PLAYER", "carl", "\"bob\"");
         WarpClient.ServerSendChat(AppWarpManager.CurrentRoomID, "server", early);
         WarpClient.ServerSendChat(AppWarpManager.CurrentRoomID, "server", early);
+        string card = Move("ASK_CARD", "carl", "\"25-0\""), stay = Move("STAY", "carl", "\"HIT\"");
+        WarpClient.ServerSendUpdate(AppWarpManager.CurrentRoomID, Encoding.UTF8.GetBytes(card));
+        WarpClient.ServerSendUpdate(AppWarpManager.CurrentRoomID, Encoding.UTF8.GetBytes(stay));
         Frames(0.1f);
-        Assert.Equal(new[] { early }, Connector.queue_messages);
+        Assert.Equal(new[] { early, card, stay }, Connector.queue_messages);
 
         bob.LeaveRoom(AppWarpManager.CurrentRoomID);
         Frames(8f);
