@@ -415,7 +415,10 @@ com.shephertz.app42.gaming.multiplayer.client.listener.TurnBasedRoomListener
 
         SimpleJSON.JSONNode jn = SimpleJSON.JSON.Parse(msgData.move);
 
-
+        // A chat that arrives after the match's server was unregistered (the player left) has no
+        // match to reach.
+        if (localServer == null)
+            return;
         localServer.warpConnector.lastReceivedMessageID = msgData.id;
 
         bool queueMessage = false;

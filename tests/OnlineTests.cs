@@ -302,6 +302,30 @@ public class OnlineTests
         Assert.Equal(10000, ProgressTests.Credit);
     }
 
+    [Fact]
+    public void AServerMessageThatArrivesAsThePlayerLeavesTheMatchIsDropped()
+    {
+        Start();
+        Join();
+        Deal(14, 13, "bob");
+        Tap("Settings");
+        Chat("BOT", "server", "\"bob\"");
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            Assert.True(Runner.Click("Leave"));
+            Frames(1f);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.False(UIManager.gameLoaded);
+        Assert.DoesNotContain("Exception", log.ToString());
+    }
+
     static string Invite(string name)
     {
         return "{\"id\":\"" + name.ToLowerInvariant() + "\",\"numberOfPlayers\":2,\"friends\":false,\"name\":\"" + name + "\",\"pic\":\"-\"}";
