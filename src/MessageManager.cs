@@ -202,7 +202,7 @@ public class MessageManager{
 			Players.GetPlayerWithName(m_Bet.playerName).currentBet = m_Bet.betAmount;
             // Chips are animated only for online players who are seated, are not the dealer, and
             // are neither local CPU nor debug players.
-            if (gameReferee.gameType == sc_GameReferee.GameType.Online && Players.GetPlayerSeat(m_Bet.playerName).seatType != sc_PlayerSeat.SeatType.NotPlaying && !Players.GetPlayerWithName(m_Bet.playerName).isDealer && Players.GetPlayerWithName(m_Bet.playerName).playerType != Player.PlayerType.LocalDebug && Players.GetPlayerWithName(m_Bet.playerName).playerType != Player.PlayerType.LocalCPU)
+            if (gameReferee.gameType == sc_GameReferee.GameType.Online && Players.GetPlayerSeat(m_Bet.playerName) != null && Players.GetPlayerSeat(m_Bet.playerName).seatType != sc_PlayerSeat.SeatType.NotPlaying && !Players.GetPlayerWithName(m_Bet.playerName).isDealer && Players.GetPlayerWithName(m_Bet.playerName).playerType != Player.PlayerType.LocalDebug && Players.GetPlayerWithName(m_Bet.playerName).playerType != Player.PlayerType.LocalCPU)
             {
                 if (m_Bet != null && Players.GetPlayerSeat(m_Bet.playerName) != null)
                 {
