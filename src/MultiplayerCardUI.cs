@@ -157,6 +157,11 @@ public class MultiplayerCardUI : MonoBehaviour {
 	void OnEnable() {
 		StartCoroutine(_OnEnable());
 	}
+	
+	// Disabling stops a running pass, so its flag is cleared here and OnEnable starts it again.
+	void OnDisable() {
+		enabling = false;
+	}
 
 	/// <summary>
 	/// Rows are matched by the short id stored as the name of the ID node's first child, set in

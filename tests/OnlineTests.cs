@@ -53,7 +53,7 @@ public class OnlineTests
 
     // The room's server logic: it relays what the clients say, but keeps the requests it answers
     // itself (next player "-", a card "HIT", lost moves) for the test to answer.
-    static void Start()
+    static void Start(Action offline = null)
     {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
         com.shephertz.app42.paas.sdk.csharp.App42API.Reset();
@@ -69,6 +69,7 @@ public class OnlineTests
             sent.Add(m["sender_id"].Value + " " + m["type"].Value + " " + m["move"].Value);
             return m["move"].Value != "-" && m["move"].Value != "HIT" && m["type"].Value != "RECOVER";
         };
+        if (offline != null) offline();
         Tap("Cards/Multiplayer");
         Frames(1f);
     }
@@ -324,6 +325,39 @@ public class OnlineTests
         }
         Assert.False(UIManager.gameLoaded);
         Assert.DoesNotContain("Exception", log.ToString());
+    }
+
+    [Fact]
+    public void TheFriendsCardHiddenWhileItWaitsToBeOnlineFillsItsListsWhenShownAgain()
+    {
+        List<MultiplayerCardUI> cards = null;
+        try
+        {
+            // A recent opponent is listed; the card is hidden and shown again before the player
+            // goes online (another page opened and closed).
+            Start(() =>
+            {
+                App42Manager.Buddies.Add(new LeaderboardElement(0, "dana", "Dana", "-"));
+                cards = MultiplayerCardUI.Instances.Where(c => c.gameObject.activeInHierarchy).ToList();
+                foreach (MultiplayerCardUI card in cards)
+                {
+                    card.gameObject.SetActive(false);
+                    card.gameObject.SetActive(true);
+                }
+                Frames(1f);
+            });
+            Assert.True(AppWarpManager.AmOnline);
+            Assert.NotEmpty(cards);
+            foreach (MultiplayerCardUI card in cards)
+            {
+                Assert.True(card.recentsScroll.activeSelf);
+                Assert.False(card.recentsVoid.activeSelf);
+            }
+        }
+        finally
+        {
+            App42Manager.Buddies.Clear();
+        }
     }
 
     static string Invite(string name)
