@@ -609,7 +609,8 @@ com.shephertz.app42.gaming.multiplayer.client.listener.TurnBasedRoomListener
         }
         else if (s["canceledInvite"] != null)
         {
-            AppWarpManager.canceledInvite = true;
+            // Only an invite already taken off the queue (accepted) leaves a room message to drop.
+            AppWarpManager.canceledInvite = AppWarpManager.InvitesQueue.Count == 0;
             string idInviteLeavingUser = s["canceledInvite"].Value;
 
             if (AppWarpManager.InvitesQueue.Count > 0)
