@@ -634,7 +634,8 @@ public class AppWarpManager : BetterMonoBehaviour
         {
             UIManager.ShowSpinner();
             Instance.StartCoroutine(_ConnectSpinner());
-            if (Application.internetReachability == NetworkReachability.NotReachable)
+            // Past the wait, App42 not ready leaves no user id to connect with.
+            if (Application.internetReachability == NetworkReachability.NotReachable || AppWarpID == null)
             {
                 Instance.Log("No network connection");
                 ExplosiveDisconnection("Errore di connessione al server");
