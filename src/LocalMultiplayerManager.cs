@@ -403,8 +403,9 @@ public class LocalMultiplayerManager : BetterMonoBehaviour<LocalMultiplayerManag
 		case "Message_ChangeDealer":
 			{
 				LocalMultiplayerManager.Instance.Log("RPC - received message: " + (string)data["messageName"]);
-				Player dealer = Players.GetPlayerWithName((string)data["dealerName"]);
-				server.warpConnector.cache.newDealerID = dealer.name;
+				// Only the name is kept: the referee looks the dealer up once the joined players
+				// are seated, which may be after this message.
+				server.warpConnector.cache.newDealerID = (string)data["dealerName"];
 				break;
 			}
 		case "Message_PlayerJoin":

@@ -187,19 +187,22 @@ public class BluetoothTests
     [Fact]
     public void LobbyMessagesThatArriveWhileTheMatchIsSlowToLoadWaitForItsServer()
     {
-        // A client whose match scene takes about two seconds to come up: the host's two joins
-        // arrive first and must still seat both players once the server is found.
+        // A client whose match scene takes about two seconds to come up: the host's two joins and
+        // its dealer arrive first and must still seat both players, with that dealer, once the
+        // server is found.
         Start();
         BluetoothMultiplayerAndroid.deviceName = "Phone";
         GameObject manager = LocalMultiplayerManager.Instance.gameObject;
         LocalMultiplayerManager.ImHost = false;
         foreach (string name in new[] { "Host", "Phone" })
             manager.SendMessage("GotMessage", "{\"messageName\":\"Message_PlayerJoin\",\"playerName\":\"" + name + "\"}", SendMessageOptions.RequireReceiver);
+        manager.SendMessage("GotMessage", "{\"messageName\":\"Message_ChangeDealer\",\"dealerName\":\"Host\"}", SendMessageOptions.RequireReceiver);
         Runner.Frames(120, 1f / 60f);
         manager.SendMessage("InitMatch", new Move(0, Move.Type.INITIALIZE, "HOST", "{\"deck\":\"" + sc_Deck.GenerateRandomDeckID() + "\",\"numOfPlayers\":\"2\"}").JSON.ToString(), SendMessageOptions.RequireReceiver);
         Runner.Frames(60, 1f / 60f);
         Assert.Equal(new[] { "Host", "Phone" }, Players.players.Select(p => p.name));
         Assert.Equal(Player.PlayerType.LocalHuman, Players.GetPlayerWithName("Phone").playerType);
+        Assert.True(Players.GetPlayerWithName("Host").isDealer);
     }
 
     [Fact]
