@@ -488,8 +488,11 @@ public class AppWarpManager : BetterMonoBehaviour
         }
         catch (Exception)
         {
-            // A failed send ends the whole session.
-            ExplosiveDisconnection();
+            // A failed send ends the whole session when the user refused this invite. A refusal
+            // sent while the queue is being emptied (showNext false) does not, as
+            // ExplosiveDisconnection would refuse the same queued invites again.
+            if (showNext)
+                ExplosiveDisconnection();
         }
     }
 
@@ -631,7 +634,8 @@ public class AppWarpManager : BetterMonoBehaviour
         {
             UIManager.ShowSpinner();
             Instance.StartCoroutine(_ConnectSpinner());
-            if (Application.internetReachability == NetworkReachability.NotReachable)
+            // Past the wait, App42 not ready leaves no user id to connect with.
+            if (Application.internetReachability == NetworkReachability.NotReachable || AppWarpID == null)
             {
                 Instance.Log("No network connection");
                 ExplosiveDisconnection("Errore di connessione al server");

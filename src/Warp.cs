@@ -415,7 +415,10 @@ com.shephertz.app42.gaming.multiplayer.client.listener.TurnBasedRoomListener
 
         SimpleJSON.JSONNode jn = SimpleJSON.JSON.Parse(msgData.move);
 
-
+        // A chat that arrives after the match's server was unregistered (the player left) has no
+        // match to reach.
+        if (localServer == null)
+            return;
         localServer.warpConnector.lastReceivedMessageID = msgData.id;
 
         bool queueMessage = false;
@@ -606,7 +609,8 @@ com.shephertz.app42.gaming.multiplayer.client.listener.TurnBasedRoomListener
         }
         else if (s["canceledInvite"] != null)
         {
-            AppWarpManager.canceledInvite = true;
+            // Only an invite already taken off the queue (accepted) leaves a room message to drop.
+            AppWarpManager.canceledInvite = AppWarpManager.InvitesQueue.Count == 0;
             string idInviteLeavingUser = s["canceledInvite"].Value;
 
             if (AppWarpManager.InvitesQueue.Count > 0)
@@ -684,6 +688,7 @@ com.shephertz.app42.gaming.multiplayer.client.listener.TurnBasedRoomListener
                     return false;
                 }
                 break;
+            case Move.Type.STAY:
             case Move.Type.CURR_PLAYER:
                 if (Players.GetPlayerWithOnlineID(msgData.sender_id) == null)
                 {
@@ -691,7 +696,7 @@ com.shephertz.app42.gaming.multiplayer.client.listener.TurnBasedRoomListener
                 }
                 break;
             case Move.Type.ASK_CARD:
-                if (sc_GameReferee.onlineHold_cardMove)
+                if (sc_GameReferee.onlineHold_cardMove || Players.GetPlayerWithOnlineID(msgData.sender_id) == null)
                 {
                     return false;
                 }

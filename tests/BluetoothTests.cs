@@ -183,4 +183,52 @@ public class BluetoothTests
             LocalMultiplayerManager.ImHost = false;
         }
     }
+
+    [Fact]
+    public void LobbyMessagesThatArriveWhileTheMatchIsSlowToLoadWaitForItsServer()
+    {
+        // A client whose match scene takes about two seconds to come up: the host's two joins and
+        // its dealer arrive first and must still seat both players, with that dealer, once the
+        // server is found.
+        Start();
+        BluetoothMultiplayerAndroid.deviceName = "Phone";
+        GameObject manager = LocalMultiplayerManager.Instance.gameObject;
+        LocalMultiplayerManager.ImHost = false;
+        foreach (string name in new[] { "Host", "Phone" })
+            manager.SendMessage("GotMessage", "{\"messageName\":\"Message_PlayerJoin\",\"playerName\":\"" + name + "\"}", SendMessageOptions.RequireReceiver);
+        manager.SendMessage("GotMessage", "{\"messageName\":\"Message_ChangeDealer\",\"dealerName\":\"Host\"}", SendMessageOptions.RequireReceiver);
+        Runner.Frames(120, 1f / 60f);
+        manager.SendMessage("InitMatch", new Move(0, Move.Type.INITIALIZE, "HOST", "{\"deck\":\"" + sc_Deck.GenerateRandomDeckID() + "\",\"numOfPlayers\":\"2\"}").JSON.ToString(), SendMessageOptions.RequireReceiver);
+        Runner.Frames(60, 1f / 60f);
+        Assert.Equal(new[] { "Host", "Phone" }, Players.players.Select(p => p.name));
+        Assert.Equal(Player.PlayerType.LocalHuman, Players.GetPlayerWithName("Phone").playerType);
+        Assert.True(Players.GetPlayerWithName("Host").isDealer);
+    }
+
+    [Fact]
+    public void APhoneThatLeavesTheLobbyLeavesTheHostsList()
+    {
+        Start();
+        BluetoothMultiplayerAndroid.deviceName = "Host";
+        phone = new Phone();
+        try
+        {
+            phone.Get("Host.Runner", "Start");
+            phone.Get("BluetoothMultiplayerAndroid", "deviceName", "Phone");
+            Tap("HostGame", false);
+            Tap("JoinGame", true);
+            Until(() => LocalMultiplayerManager.ConnectedPlayers == 2 && GameObject.Find("StartBTGame").GetComponent<UIButton>().isEnabled, "phone joined");
+
+            phone.Get("LocalMultiplayerManager", "Disconnect");
+            Until(() => Network.connections.Length == 0, "phone left");
+            Runner.Frames(10, Dt);
+            Assert.Equal(new[] { "Host" }, LocalMultiplayerManager.Instance.connectedDevices.Select(d => d.name));
+            Assert.False(GameObject.Find("StartBTGame").GetComponent<UIButton>().isEnabled);
+        }
+        finally
+        {
+            phone.Get("UnityEngine.EngineLoop", "Reset");
+            phone.Unload();
+        }
+    }
 }

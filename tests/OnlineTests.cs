@@ -53,7 +53,7 @@ public class OnlineTests
 
     // The room's server logic: it relays what the clients say, but keeps the requests it answers
     // itself (next player "-", a card "HIT", lost moves) for the test to answer.
-    static void Start()
+    static void Start(Action offline = null)
     {
         Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Directory.CreateTempSubdirectory().FullName);
         com.shephertz.app42.paas.sdk.csharp.App42API.Reset();
@@ -69,6 +69,7 @@ public class OnlineTests
             sent.Add(m["sender_id"].Value + " " + m["type"].Value + " " + m["move"].Value);
             return m["move"].Value != "-" && m["move"].Value != "HIT" && m["type"].Value != "RECOVER";
         };
+        if (offline != null) offline();
         Tap("Cards/Multiplayer");
         Frames(1f);
     }
@@ -187,8 +188,11 @@ public class OnlineTests
         string early = Move("CURR_PLAYER", "carl", "\"bob\"");
         WarpClient.ServerSendChat(AppWarpManager.CurrentRoomID, "server", early);
         WarpClient.ServerSendChat(AppWarpManager.CurrentRoomID, "server", early);
+        string card = Move("ASK_CARD", "carl", "\"25-0\""), stay = Move("STAY", "carl", "\"HIT\"");
+        WarpClient.ServerSendUpdate(AppWarpManager.CurrentRoomID, Encoding.UTF8.GetBytes(card));
+        WarpClient.ServerSendUpdate(AppWarpManager.CurrentRoomID, Encoding.UTF8.GetBytes(stay));
         Frames(0.1f);
-        Assert.Equal(new[] { early }, Connector.queue_messages);
+        Assert.Equal(new[] { early, card, stay }, Connector.queue_messages);
 
         bob.LeaveRoom(AppWarpManager.CurrentRoomID);
         Frames(8f);
@@ -297,6 +301,63 @@ public class OnlineTests
         Tap("Settings");
         Tap("Leave");
         Assert.Equal(10000, ProgressTests.Credit);
+    }
+
+    [Fact]
+    public void AServerMessageThatArrivesAsThePlayerLeavesTheMatchIsDropped()
+    {
+        Start();
+        Join();
+        Deal(14, 13, "bob");
+        Tap("Settings");
+        Chat("BOT", "server", "\"bob\"");
+        TextWriter console = Console.Out;
+        StringWriter log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            Assert.True(Runner.Click("Leave"));
+            Frames(1f);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.False(UIManager.gameLoaded);
+        Assert.DoesNotContain("Exception", log.ToString());
+    }
+
+    [Fact]
+    public void TheFriendsCardHiddenWhileItWaitsToBeOnlineFillsItsListsWhenShownAgain()
+    {
+        List<MultiplayerCardUI> cards = null;
+        try
+        {
+            // A recent opponent is listed; the card is hidden and shown again before the player
+            // goes online (another page opened and closed).
+            Start(() =>
+            {
+                App42Manager.Buddies.Add(new LeaderboardElement(0, "dana", "Dana", "-"));
+                cards = MultiplayerCardUI.Instances.Where(c => c.gameObject.activeInHierarchy).ToList();
+                foreach (MultiplayerCardUI card in cards)
+                {
+                    card.gameObject.SetActive(false);
+                    card.gameObject.SetActive(true);
+                }
+                Frames(1f);
+            });
+            Assert.True(AppWarpManager.AmOnline);
+            Assert.NotEmpty(cards);
+            foreach (MultiplayerCardUI card in cards)
+            {
+                Assert.True(card.recentsScroll.activeSelf);
+                Assert.False(card.recentsVoid.activeSelf);
+            }
+        }
+        finally
+        {
+            App42Manager.Buddies.Clear();
+        }
     }
 
     static string Invite(string name)
