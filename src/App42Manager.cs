@@ -705,6 +705,7 @@ public class App42Manager : BetterMonoBehaviour<App42Manager> {
 			}
 		} else {
 			Instance.Log("Get Scores timed out while waiting for other operations to finish.");
+			if (callback != null) {callback(new List<LeaderboardElement>());}
 		}
 	}
 	
@@ -2186,6 +2187,8 @@ public class App42Manager : BetterMonoBehaviour<App42Manager> {
                     BetterPrefs.SetString(App42StatsObjectID, "-", false);
                     ready = true;
 					SearchMyScores();
+				} else {
+					ready = true;
 				}
 			}
 		}
@@ -2261,7 +2264,11 @@ public class App42Manager : BetterMonoBehaviour<App42Manager> {
             if (request == Request.LoadStats) {
                 if (ae.GetAppErrorCode() == 2600 || ae.GetAppErrorCode() == 2601) {
                     IAmLost();
+				} else {
+					ready = true;
 				}
+			} else if (request == Request.FindMyself) {
+				ready = true;
 			}
 		}
 	}

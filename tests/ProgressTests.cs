@@ -328,4 +328,27 @@ public class ProgressTests
         Tap("Settings", "Leave");
         Assert.Equal(new[] { 3000, 3000 }, new[] { Credit, CloudStats()[AppData.Prefs.Credit_Normal].AsInt });
     }
+
+    // Calls wait for the cloud's start requests; when one fails for a reason other than a missing
+    // account (offline, a server error), the wait still ends.
+    [Fact]
+    public void CloudCallsStopWaitingWhenAStartRequestFails()
+    {
+        Start();
+        FieldInfo ready = typeof(App42Manager).GetField("ready", BindingFlags.NonPublic | BindingFlags.Static);
+        // Another request keeps the cloud busy: the leaderboards give up after their wait, empty.
+        ready.SetValue(null, false);
+        Tap("Button_Leaderboards");
+        Frames(5f);
+        Assert.All(Object.FindObjectsOfType<LeaderboardPanel>(), panel => Assert.False(panel.Loading));
+
+        App42Exception offline = new App42Exception(1500, "Internal Server Error: the service is unreachable.");
+        App42CallBack[] failed = { new App42Manager.UserCallback(App42Manager.UserCallback.Request.CreateOrUpdate), new App42Manager.StorageCallback(App42Manager.StorageCallback.Request.LoadStats), new App42Manager.StorageCallback(App42Manager.StorageCallback.Request.FindMyself) };
+        foreach (App42CallBack request in failed)
+        {
+            ready.SetValue(null, false);
+            request.OnException(offline);
+            Assert.True(App42Manager.Ready, request.ToString());
+        }
+    }
 }
