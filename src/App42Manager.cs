@@ -1892,13 +1892,21 @@ public class App42Manager : BetterMonoBehaviour<App42Manager> {
 				} else if (request == Request.MergeAccountsSocial) {
 					IList<Storage.JSONDocument> jsonDocList = storage.GetJsonDocList();
 					if(jsonDocList.Count > 0) {
-						main.syncAccountSocialDocID = jsonDocList[0].docId;
+						if (main.accountToDeleteOnMerge.Equals(MyUsername)) {
+							main.syncAccountSocialDocID = jsonDocList[0].docId;
+						} else {
+							main.thisAccountSocialDocID = jsonDocList[0].docId;
+						}
 					}
 					main.MergeDone();
 				} else if (request == Request.MergeAccountsStats) {
 					IList<Storage.JSONDocument> jsonDocList = storage.GetJsonDocList();
 					if(jsonDocList.Count > 0) {
-						main.syncAccountStatsDocID = jsonDocList[0].docId;
+						if (main.accountToDeleteOnMerge.Equals(MyUsername)) {
+							main.syncAccountStatsDocID = jsonDocList[0].docId;
+						} else {
+							main.thisAccountStatsDocID = jsonDocList[0].docId;
+						}
 					}
 					main.MergeDone();
 				}

@@ -351,4 +351,34 @@ public class ProgressTests
             Assert.True(App42Manager.Ready, request.ToString());
         }
     }
+
+    [Fact]
+    public void MergeThatKeepsThisAccountWithoutStatsStoresTheIdOfItsNewStatsDocument()
+    {
+        Start();
+        App42Manager.AddSocialNetwork(SocialCommon.SocialNetwork.Twitter, "7", "Mario", "pic.example/mario");
+        Frames(1f);
+        string me = App42Manager.MyUsername;
+        // This account has lost its stats; another one, with Facebook and on no device, has some.
+        JSONNode stats = CloudStats();
+        StorageService storage = App42API.BuildStorageService();
+        storage.DeleteDocumentsByKeyValue("SetteEMezzoDB", "StatsData", "username", me, null);
+        stats["username"] = "bruno";
+        stats["SinglePlayed4p"].AsInt = 5;
+        storage.InsertJSONDocument("SetteEMezzoDB", "StatsData", stats.ToString(), null);
+        JSONClass social = new JSONClass();
+        social["username"] = "bruno";
+        for (int i = 1; i <= 10; i++)
+        {
+            social["Social" + i + "ID"] = social["Social" + i + "Name"] = social["Social" + i + "Pic"] = i == 1 ? "Facebook42" : "-";
+            social["Social" + i + "Devices"] = new JSONArray();
+        }
+        storage.InsertJSONDocument("SetteEMezzoDB", "SocialData", social.ToString(), null);
+
+        // Linking that Facebook merges the two into this account, on more devices.
+        App42Manager.AddSocialNetwork(SocialCommon.SocialNetwork.Facebook, "42", "Mario", "pic.example/mario");
+        Frames(1f);
+        Assert.Equal(me, App42Manager.MyUsername);
+        Assert.Equal(new[] { me, "5" }, new[] { CloudStats()["username"].Value, CloudStats()["SinglePlayed4p"].Value });
+    }
 }
