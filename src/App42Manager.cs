@@ -461,7 +461,8 @@ public class App42Manager : BetterMonoBehaviour<App42Manager> {
 		public ScoreData(string leaderboard, JSONNode json) {
 			scoreID = json["Leaderboard"+leaderboard+"ScoreID"].Value;
 			score = json["Leaderboard"+leaderboard+"Score"].AsInt;
-			date = DateTime.Parse(json["Leaderboard"+leaderboard+"Date"].Value);
+			string d = json["Leaderboard"+leaderboard+"Date"].Value;
+			if (!DateTime.TryParse(d, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out date)) {date = DateTime.Parse(d);}
 		}
 	}
 	private class LeaderboardCallback : App42CallBack {
@@ -726,7 +727,7 @@ public class App42Manager : BetterMonoBehaviour<App42Manager> {
 		foreach (KeyValuePair<string, LeaderboardType> kvp in Leaderboards) {
             params_["Leaderboard"+kvp.Key+"ScoreID"] = MyScores[kvp.Key].scoreID;
             params_["Leaderboard"+kvp.Key+"Score"].AsInt = MyScores[kvp.Key].score;
-            params_["Leaderboard"+kvp.Key+"Date"] = MyScores[kvp.Key].date.ToString();
+            params_["Leaderboard"+kvp.Key+"Date"] = MyScores[kvp.Key].date.ToString("o", CultureInfo.InvariantCulture);
 		}
 		return params_;
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -380,5 +381,32 @@ public class ProgressTests
         Frames(1f);
         Assert.Equal(me, App42Manager.MyUsername);
         Assert.Equal(new[] { me, "5" }, new[] { CloudStats()["username"].Value, CloudStats()["SinglePlayed4p"].Value });
+    }
+
+    [Fact]
+    public void ScoreDateSavedUnderOneLocaleIsReadBackUnderAnother()
+    {
+        Start();
+        SignIn();
+        string board = AppData.Leaderboards.LEADERBOARD_SINGLE;
+        DateTime sent = new DateTime(2026, 12, 5, 21, 5, 0);
+        CultureInfo dayFirst = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        dayFirst.DateTimeFormat.ShortDatePattern = "dd/MM/yyyy";
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            // A phone that writes the day first sends the score's date; one that writes the month first reads it.
+            CultureInfo.CurrentCulture = dayFirst;
+            App42Manager.MyScores[board].date = sent;
+            App42Manager.SendStatsToStorage();
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            GameObject.Find("App42 Manager").SendMessage("OnApplicationQuit");
+            Start(again: true);
+            Assert.Equal(sent, App42Manager.MyScores[board].date);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }
