@@ -299,11 +299,11 @@ public class AchievementsManager : BetterMonoBehaviour<AchievementsManager>
 	}
 
 	/// <summary>
-	/// Saving happens on resume rather than on pause.
+	/// Saving happens on pause, as the system may end a paused app without a quit.
 	/// </summary>
 	void OnApplicationPause(bool paused)
 	{
-		if(!paused)
+		if(paused)
 		{
 			OnApplicationQuit();
 		}

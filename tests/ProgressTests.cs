@@ -409,4 +409,16 @@ public class ProgressTests
             CultureInfo.CurrentCulture = culture;
         }
     }
+
+    [Fact]
+    public void AchievementUnlockedBeforeTheAppIsPausedAndClosedIsKept()
+    {
+        Start();
+        Stats.SingleWins2p = 10;
+        Object.FindObjectOfType<AchievementsManager>().UpdateProgressables();
+        // The system ends the paused app: no resume, no quit.
+        GameObject.Find("Achievements Manager").SendMessage("OnApplicationPause", true, SendMessageOptions.RequireReceiver);
+        Start(again: true);
+        Assert.Equal(1f, AchievementsManager.Progress[Achievement.WinHands_10]);
+    }
 }
