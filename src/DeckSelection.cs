@@ -29,11 +29,11 @@ public class DeckSelection : MonoBehaviour {
 			}
 			else
 			{
-				if (DownloadedDecks.ContainsKey(deck) && DownloadedDecks[deck] != null)
+				if (DownloadedDecks.ContainsKey(deck.ToLowerInvariant()) && DownloadedDecks[deck.ToLowerInvariant()] != null)
 				{
-					GameObject prefab = DownloadedDecks[deck].Load(deck + "Prefab") as GameObject;
+					GameObject prefab = DownloadedDecks[deck.ToLowerInvariant()].Load(deck + "Prefab") as GameObject;
 					if (prefab != null)
-						return DownloadedDecks[deck].Load(deck + "Prefab") as GameObject;
+						return DownloadedDecks[deck.ToLowerInvariant()].Load(deck + "Prefab") as GameObject;
 					else
 						return Resources.Load<GameObject>("Cards/Napoletane");
 				}
@@ -134,7 +134,7 @@ public class DeckSelection : MonoBehaviour {
 		{
 			decks+=pair.Key+";";
 		}
-		decks.TrimEnd(new char[]{';'});
+		decks = decks.TrimEnd(new char[]{';'});
 		BetterPrefs.SetString(AppData.Prefs.DownloadedDecks, decks);
 	}
 

@@ -226,7 +226,7 @@ public class MenuTests
         Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         Tap("Download");
         Assert.Equal("Download completato", UIElements.Toasts[1].text);
-        Assert.Equal("Napoletane;francesi;", BetterPrefs.GetString(AppData.Prefs.DownloadedDecks, ""));
+        Assert.Equal("Napoletane;francesi", BetterPrefs.GetString(AppData.Prefs.DownloadedDecks, ""));
         Assert.Equal("Francesi", BetterPrefs.GetString(AppData.Prefs.Deck, ""));
         // The store's bundle holds no art: the game's own deck is dealt.
         Assert.Equal("Napoletane", DeckSelection.SelectedDeckPrefab.name);
@@ -334,5 +334,19 @@ public class MenuTests
         Assert.True(hand.vairableAnchor_leftHanded.enabled && !hand.variableAnchor_rightHanded.enabled);
         Assert.Equal(4.444f, go.transform.position.x, 2);
         Assert.Equal(3.16f, go.transform.localScale.x, 2);
+    }
+
+    [Fact]
+    public void DownloadedDeckChosenInTheMenuIsTheOneDealt()
+    {
+        Start(online: true);
+        Tap("Settings");
+        Frames(1f);
+        Tap("Graphic", "Decks/1", "Download");
+        Assert.Equal("Francesi", BetterPrefs.GetString(AppData.Prefs.Deck, ""));
+        // The store's bundle, with its art this time.
+        GameObject deck = new GameObject("FrancesiPrefab");
+        DeckSelection.DownloadedDecks["francesi"].assets["FrancesiPrefab"] = deck;
+        Assert.Same(deck, DeckSelection.SelectedDeckPrefab);
     }
 }

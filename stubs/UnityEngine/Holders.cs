@@ -214,7 +214,10 @@ namespace UnityEngine
 
     public class AssetBundle : Object
     {
-        public Object Load(string name) { return null; }
+        // What the bundle holds, by name (the deck store's placeholders hold nothing).
+        public readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+
+        public Object Load(string name) { Object asset; assets.TryGetValue(name, out asset); return asset; }
     }
 
     // Inert Java bridge: calls do nothing; a call answering an object answers an inert object of the same
