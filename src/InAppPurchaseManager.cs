@@ -249,8 +249,8 @@ public class InAppPurchaseManager : MonoBehaviour
                     int currentCredit = BetterPrefs.GetInt(AppData.Prefs.Credit_Normal, 10000);
 
                     BetterPrefs.SetInt(AppData.Prefs.Credit_Normal, currentCredit + bonusCredit, true);
-                    BetterPrefs.SetString(AppData.Prefs.LastDailyBonus, DateTime.Now.ToString(), true);
-                    PlayerPrefs.SetString("lastBonusString_local", DateTime.Now.ToString());
+                    BetterPrefs.SetString(AppData.Prefs.LastDailyBonus, currentTime.ToString(), true);
+                    PlayerPrefs.SetString("lastBonusString_local", currentTime.ToString());
 
                     UIManager.ShowToast("Credito bonus: +" + bonusCredit + '€');
                 }

@@ -421,4 +421,26 @@ public class ProgressTests
         Start(again: true);
         Assert.Equal(1f, AchievementsManager.Progress[Achievement.WinHands_10]);
     }
+
+    [Fact]
+    public void DailyBonusCountsItsDaysByTheServerClock()
+    {
+        // The time server's clock runs 25 hours ahead of the phone's.
+        Environment.SetEnvironmentVariable("TIME_SERVICE_OFFSET_HOURS", "25");
+        try
+        {
+            Start();
+            foreach (string key in new[] { AppData.Prefs.LastDailyBonus, "lastBonusString_local" })
+                PlayerPrefs.SetString(key, DateTime.Now.AddDays(-2).ToString());
+            Start(again: true);
+            Assert.Equal(11000, Credit);
+            // Started again at once: no day has passed since that bonus.
+            Start(again: true);
+            Assert.Equal(11000, Credit);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TIME_SERVICE_OFFSET_HOURS", null);
+        }
+    }
 }

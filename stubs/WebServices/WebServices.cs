@@ -1,7 +1,8 @@
 // Stand-ins for the game's two web services, which can't be had here. The WWW stand-in hands them their
 // requests in-process; no socket is opened.
 // - The time service (".../api/current_time.php"): answers this machine's current time, as
-//   "yyyy-MM-dd HH:mm:ss".
+//   "yyyy-MM-dd HH:mm:ss", moved by TIME_SERVICE_OFFSET_HOURS when that is set (a server whose clock
+//   differs from the phone's).
 // - The card deck store (".../cards_<deck>.unity3d"): answers, for each deck it holds, a placeholder asset
 //   bundle (the art is absent: Load finds nothing in it); any other file is not found.
 using System;
@@ -24,7 +25,9 @@ namespace UnityEngine
                 return "Couldn't resolve host: no network in this stand-in";
             if (uri.AbsolutePath == "/api/current_time.php")
             {
-                text = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                double offset;
+                double.TryParse(Environment.GetEnvironmentVariable("TIME_SERVICE_OFFSET_HOURS"), NumberStyles.Float, CultureInfo.InvariantCulture, out offset);
+                text = DateTime.Now.AddHours(offset).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 return null;
             }
             Match deck = Regex.Match(uri.AbsolutePath, @"/cards_(\w+)\.unity3d$");
