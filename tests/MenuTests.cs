@@ -349,4 +349,16 @@ public class MenuTests
         DeckSelection.DownloadedDecks["francesi"].assets["FrancesiPrefab"] = deck;
         Assert.Same(deck, DeckSelection.SelectedDeckPrefab);
     }
+
+    [Fact]
+    public void PushRegistrationOfTheNextStartKeepsTheDevice()
+    {
+        Start();
+        // The same phone started again: the push plugin hands over the same device token.
+        typeof(UIManager).GetField("gameLoaded_", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        Runner.Start();
+        Frames(1.5f);
+        App42Manager.SendPushInvite(App42Manager.MyUsername);
+        Assert.Equal("Invito spedito", UIElements.Toasts[0].text);
+    }
 }
