@@ -5,7 +5,7 @@ public class sc_Button_PlayAdMovie : MonoBehaviour {
 
     public AchievementsManager achievementsManager;                             // Reference to the achievements manager in the scene
     public static int BONUS_CREDIT = 1000;                                      //Only cash gift available
-    static bool delegateRegistered;
+    bool delegateRegistered;
 
     void OnEnable() {
         if(!delegateRegistered) {
