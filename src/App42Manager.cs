@@ -461,7 +461,8 @@ public class App42Manager : BetterMonoBehaviour<App42Manager> {
 		public ScoreData(string leaderboard, JSONNode json) {
 			scoreID = json["Leaderboard"+leaderboard+"ScoreID"].Value;
 			score = json["Leaderboard"+leaderboard+"Score"].AsInt;
-			date = DateTime.Parse(json["Leaderboard"+leaderboard+"Date"].Value);
+			string d = json["Leaderboard"+leaderboard+"Date"].Value;
+			if (!DateTime.TryParse(d, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out date)) {date = DateTime.Parse(d);}
 		}
 	}
 	private class LeaderboardCallback : App42CallBack {
@@ -705,6 +706,7 @@ public class App42Manager : BetterMonoBehaviour<App42Manager> {
 			}
 		} else {
 			Instance.Log("Get Scores timed out while waiting for other operations to finish.");
+			if (callback != null) {callback(new List<LeaderboardElement>());}
 		}
 	}
 	
@@ -725,7 +727,7 @@ public class App42Manager : BetterMonoBehaviour<App42Manager> {
 		foreach (KeyValuePair<string, LeaderboardType> kvp in Leaderboards) {
             params_["Leaderboard"+kvp.Key+"ScoreID"] = MyScores[kvp.Key].scoreID;
             params_["Leaderboard"+kvp.Key+"Score"].AsInt = MyScores[kvp.Key].score;
-            params_["Leaderboard"+kvp.Key+"Date"] = MyScores[kvp.Key].date.ToString();
+            params_["Leaderboard"+kvp.Key+"Date"] = MyScores[kvp.Key].date.ToString("o", CultureInfo.InvariantCulture);
 		}
 		return params_;
 	}
@@ -1891,13 +1893,21 @@ public class App42Manager : BetterMonoBehaviour<App42Manager> {
 				} else if (request == Request.MergeAccountsSocial) {
 					IList<Storage.JSONDocument> jsonDocList = storage.GetJsonDocList();
 					if(jsonDocList.Count > 0) {
-						main.syncAccountSocialDocID = jsonDocList[0].docId;
+						if (main.accountToDeleteOnMerge.Equals(MyUsername)) {
+							main.syncAccountSocialDocID = jsonDocList[0].docId;
+						} else {
+							main.thisAccountSocialDocID = jsonDocList[0].docId;
+						}
 					}
 					main.MergeDone();
 				} else if (request == Request.MergeAccountsStats) {
 					IList<Storage.JSONDocument> jsonDocList = storage.GetJsonDocList();
 					if(jsonDocList.Count > 0) {
-						main.syncAccountStatsDocID = jsonDocList[0].docId;
+						if (main.accountToDeleteOnMerge.Equals(MyUsername)) {
+							main.syncAccountStatsDocID = jsonDocList[0].docId;
+						} else {
+							main.thisAccountStatsDocID = jsonDocList[0].docId;
+						}
 					}
 					main.MergeDone();
 				}
@@ -2186,6 +2196,8 @@ public class App42Manager : BetterMonoBehaviour<App42Manager> {
                     BetterPrefs.SetString(App42StatsObjectID, "-", false);
                     ready = true;
 					SearchMyScores();
+				} else {
+					ready = true;
 				}
 			}
 		}
@@ -2261,7 +2273,11 @@ public class App42Manager : BetterMonoBehaviour<App42Manager> {
             if (request == Request.LoadStats) {
                 if (ae.GetAppErrorCode() == 2600 || ae.GetAppErrorCode() == 2601) {
                     IAmLost();
+				} else {
+					ready = true;
 				}
+			} else if (request == Request.FindMyself) {
+				ready = true;
 			}
 		}
 	}

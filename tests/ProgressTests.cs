@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -327,5 +328,119 @@ public class ProgressTests
         Assert.Equal(new[] { 2000, 2000 }, new[] { Credit, CloudStats()[AppData.Prefs.Credit_Normal].AsInt });
         Tap("Settings", "Leave");
         Assert.Equal(new[] { 3000, 3000 }, new[] { Credit, CloudStats()[AppData.Prefs.Credit_Normal].AsInt });
+    }
+
+    // Calls wait for the cloud's start requests; when one fails for a reason other than a missing
+    // account (offline, a server error), the wait still ends.
+    [Fact]
+    public void CloudCallsStopWaitingWhenAStartRequestFails()
+    {
+        Start();
+        FieldInfo ready = typeof(App42Manager).GetField("ready", BindingFlags.NonPublic | BindingFlags.Static);
+        // Another request keeps the cloud busy: the leaderboards give up after their wait, empty.
+        ready.SetValue(null, false);
+        Tap("Button_Leaderboards");
+        Frames(5f);
+        Assert.All(Object.FindObjectsOfType<LeaderboardPanel>(), panel => Assert.False(panel.Loading));
+
+        App42Exception offline = new App42Exception(1500, "Internal Server Error: the service is unreachable.");
+        App42CallBack[] failed = { new App42Manager.UserCallback(App42Manager.UserCallback.Request.CreateOrUpdate), new App42Manager.StorageCallback(App42Manager.StorageCallback.Request.LoadStats), new App42Manager.StorageCallback(App42Manager.StorageCallback.Request.FindMyself) };
+        foreach (App42CallBack request in failed)
+        {
+            ready.SetValue(null, false);
+            request.OnException(offline);
+            Assert.True(App42Manager.Ready, request.ToString());
+        }
+    }
+
+    [Fact]
+    public void MergeThatKeepsThisAccountWithoutStatsStoresTheIdOfItsNewStatsDocument()
+    {
+        Start();
+        App42Manager.AddSocialNetwork(SocialCommon.SocialNetwork.Twitter, "7", "Mario", "pic.example/mario");
+        Frames(1f);
+        string me = App42Manager.MyUsername;
+        // This account has lost its stats; another one, with Facebook and on no device, has some.
+        JSONNode stats = CloudStats();
+        StorageService storage = App42API.BuildStorageService();
+        storage.DeleteDocumentsByKeyValue("SetteEMezzoDB", "StatsData", "username", me, null);
+        stats["username"] = "bruno";
+        stats["SinglePlayed4p"].AsInt = 5;
+        storage.InsertJSONDocument("SetteEMezzoDB", "StatsData", stats.ToString(), null);
+        JSONClass social = new JSONClass();
+        social["username"] = "bruno";
+        for (int i = 1; i <= 10; i++)
+        {
+            social["Social" + i + "ID"] = social["Social" + i + "Name"] = social["Social" + i + "Pic"] = i == 1 ? "Facebook42" : "-";
+            social["Social" + i + "Devices"] = new JSONArray();
+        }
+        storage.InsertJSONDocument("SetteEMezzoDB", "SocialData", social.ToString(), null);
+
+        // Linking that Facebook merges the two into this account, on more devices.
+        App42Manager.AddSocialNetwork(SocialCommon.SocialNetwork.Facebook, "42", "Mario", "pic.example/mario");
+        Frames(1f);
+        Assert.Equal(me, App42Manager.MyUsername);
+        Assert.Equal(new[] { me, "5" }, new[] { CloudStats()["username"].Value, CloudStats()["SinglePlayed4p"].Value });
+    }
+
+    [Fact]
+    public void ScoreDateSavedUnderOneLocaleIsReadBackUnderAnother()
+    {
+        Start();
+        SignIn();
+        string board = AppData.Leaderboards.LEADERBOARD_SINGLE;
+        DateTime sent = new DateTime(2026, 12, 5, 21, 5, 0);
+        CultureInfo dayFirst = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        dayFirst.DateTimeFormat.ShortDatePattern = "dd/MM/yyyy";
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        try
+        {
+            // A phone that writes the day first sends the score's date; one that writes the month first reads it.
+            CultureInfo.CurrentCulture = dayFirst;
+            App42Manager.MyScores[board].date = sent;
+            App42Manager.SendStatsToStorage();
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            GameObject.Find("App42 Manager").SendMessage("OnApplicationQuit");
+            Start(again: true);
+            Assert.Equal(sent, App42Manager.MyScores[board].date);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void AchievementUnlockedBeforeTheAppIsPausedAndClosedIsKept()
+    {
+        Start();
+        Stats.SingleWins2p = 10;
+        Object.FindObjectOfType<AchievementsManager>().UpdateProgressables();
+        // The system ends the paused app: no resume, no quit.
+        GameObject.Find("Achievements Manager").SendMessage("OnApplicationPause", true, SendMessageOptions.RequireReceiver);
+        Start(again: true);
+        Assert.Equal(1f, AchievementsManager.Progress[Achievement.WinHands_10]);
+    }
+
+    [Fact]
+    public void DailyBonusCountsItsDaysByTheServerClock()
+    {
+        // The time server's clock runs 25 hours ahead of the phone's.
+        Environment.SetEnvironmentVariable("TIME_SERVICE_OFFSET_HOURS", "25");
+        try
+        {
+            Start();
+            foreach (string key in new[] { AppData.Prefs.LastDailyBonus, "lastBonusString_local" })
+                PlayerPrefs.SetString(key, DateTime.Now.AddDays(-2).ToString());
+            Start(again: true);
+            Assert.Equal(11000, Credit);
+            // Started again at once: no day has passed since that bonus.
+            Start(again: true);
+            Assert.Equal(11000, Credit);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TIME_SERVICE_OFFSET_HOURS", null);
+        }
     }
 }
