@@ -61,7 +61,12 @@ public class LeaderboardPanel : MonoBehaviour {
 	
 	private System.Action<int> GotDataCallback;
 	
+	// The picture each row's texture shows now, so a download that finishes after its row moved on is dropped.
+	private Dictionary<UITexture,string> picURLs=new Dictionary<UITexture,string>();
+	
 	private void Awake(){
+		// GetData may have run this already on an inactive panel; the engine's own Awake then keeps it.
+		if(swp!=null){return;}
 		elements= new List<Transform>();
 		swp=ScrollView.GetComponent<UIPanel>();
 		for(int i=0;i<Grid.childCount;i++){
@@ -162,14 +167,14 @@ public class LeaderboardPanel : MonoBehaviour {
 	/// </summary>
 	private void SetLayout(){
 		
-		// Holds the index named by the last active row in the pool; if it is even, the columns
-		// swap so that even indices stay in a consistent column after recycling.
+		// Holds the index named by the first active row in the pool, less its place in the pool; if
+		// it is odd, the columns swap so that even indices stay in a consistent column after recycling.
 		int firstActive=-1;
 		
 		if(disposition==LeaderboardPanel.Disposition.Grid){
-			for(int i=elements.Count-1;i>=0;i--){
+			for(int i=0;i<elements.Count;i++){
 				if(elements[i].gameObject.activeSelf){
-					firstActive=int.Parse(elements[i].name);
+					firstActive=int.Parse(elements[i].name)-i;
 					break;
 				}
 			}
@@ -184,7 +189,7 @@ public class LeaderboardPanel : MonoBehaviour {
 				float offset=((i%2)==0)?-342.0f:342.0f;
 				
 				
-				if(firstActive!=-1 && firstActive%2==0){
+				if(firstActive!=-1 && firstActive%2!=0){
 					offset=-offset;
 				}
 				
@@ -227,11 +232,15 @@ public class LeaderboardPanel : MonoBehaviour {
 		
 		foreach(LeaderboardPanel panel in AlsoFill){
 			if(panel==null){continue;}
+			if(panel.swp==null){
+				panel.Awake();
+			}
 			if(leaderboard!=null && !leaderboard.Equals(string.Empty)){
 				panel.LeaderboardName=leaderboard;
 			}
 			panel.ResetView();
 			panel.Loading=true;
+			panel.canGetMoreElements=false;
 			panel.swp.enabled=false;
 			panel.Spinner.SetActive(true);
 		}
@@ -420,10 +429,12 @@ public class LeaderboardPanel : MonoBehaviour {
 		
 		UITexture pic=me.Find("Pic").GetComponent<UITexture>();
 		if(pic!=null){
+			picURLs[pic]=el.picURL;
 			if(el.picURL==null || el.picURL.Equals(string.Empty) || el.picURL.Equals("-")){
 				pic.mainTexture=DefaultPic;
 			}else{
-				StartCoroutine(SetPic(pic,el.picURL,this));
+				// Runs on the UIManager so the picture loads even on an inactive mirror panel.
+				UIManager.Instance.StartCoroutine(SetPic(pic,el.picURL,this));
 			}
 		}
 	}
@@ -706,6 +717,7 @@ public class LeaderboardPanel : MonoBehaviour {
 		
 		UITexture pic=t.Find("Pic").GetComponent<UITexture>();
 		if(pic!=null){
+			picURLs[pic]=data.picURL;
 			if(data.picURL==null || data.picURL.Equals(string.Empty) || data.picURL.Equals("-")){
 				pic.mainTexture=DefaultPic;
 			}else{
@@ -719,12 +731,13 @@ public class LeaderboardPanel : MonoBehaviour {
 	
 	/// <summary>
 	/// Loads a remote image. On any error or missing texture it falls back to DefaultPic. An error
-	/// string of "null" in any case counts as success.
+	/// string of "null" in any case counts as success. A row given another entry meanwhile keeps it.
 	/// </summary>
 	private static IEnumerator SetPic(UITexture texture,string picURL,LeaderboardPanel instance){
 		if(picURL!=null && !picURL.Equals(string.Empty) && texture!=null && !picURL.Equals("-")){
 			WWW w=new WWW(picURL);
 			yield return w;
+			if(instance.picURLs[texture]!=picURL){yield break;}
 			if(w.error==null||w.error.ToLowerInvariant().Equals("null")){
 				if(w.texture!=null){
 					texture.mainTexture=w.texture;	

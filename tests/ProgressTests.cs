@@ -328,4 +328,50 @@ public class ProgressTests
         Tap("Settings", "Leave");
         Assert.Equal(new[] { 3000, 3000 }, new[] { Credit, CloudStats()[AppData.Prefs.Credit_Normal].AsInt });
     }
+
+    // A mirror panel (AlsoFill) that was never shown is woken and filled with its panel, stays
+    // armed for more scores on a second fill, and scrolls once shown.
+    [Fact]
+    public void LeaderboardMirrorNeverShownIsFilledAndScrollsOnceShown()
+    {
+        Start();
+        string board = AppData.Leaderboards.LEADERBOARD_SINGLE;
+        for (int i = 0; i < 15; i++)
+            App42API.BuildScoreBoardService().SaveUserScore(board, "p" + i, 1000 + i, null);
+        Tap("Button_Leaderboards");
+        Frames(3f);
+        LeaderboardPanel panel = GameObject.Find(board).GetComponent<LeaderboardPanel>();
+        GameObject other = panel.transform.parent.Find(AppData.Leaderboards.LEADERBOARD_MULTI).gameObject;
+        other.SetActive(false);
+        LeaderboardPanel mirror = ((GameObject)Object.Instantiate(other)).GetComponent<LeaderboardPanel>();
+        other.SetActive(true);
+        panel.AlsoFill.Add(mirror);
+        FieldInfo armed = typeof(LeaderboardPanel).GetField("canGetMoreElements", BindingFlags.NonPublic | BindingFlags.Instance);
+        for (int fill = 0; fill < 2; fill++)
+        {
+            panel.GetData();
+            Frames(1f);
+            Assert.True((bool)armed.GetValue(mirror));
+        }
+        Assert.Equal("Player p14", mirror.transform.Find("Scroll View/Top " + AppData.Leaderboards.LEADERBOARD_MULTI + "/000000000/Name").GetComponent<UILabel>().text);
+        mirror.gameObject.SetActive(true);
+        Frames(0.5f);
+        Assert.True(mirror.swp.enabled && mirror.me.gameObject.activeSelf && mirror.Loaded);
+    }
+
+    // In a two-column grid the first place keeps the left column when fewer scores than rows show.
+    [Fact]
+    public void LeaderboardGridKeepsTheFirstPlaceInTheLeftColumn()
+    {
+        Start();
+        string board = AppData.Leaderboards.LEADERBOARD_SINGLE;
+        for (int i = 0; i < 3; i++)
+            App42API.BuildScoreBoardService().SaveUserScore(board, "p" + i, 1000 + i, null);
+        Tap("Button_Leaderboards");
+        Frames(3f);
+        GameObject.Find(board).GetComponent<LeaderboardPanel>().disposition = LeaderboardPanel.Disposition.Grid;
+        Tap("Leaderboards/Home", "Button_Leaderboards");
+        Frames(3f);
+        Assert.Equal(new[] { -342f, 342f, -342f }, new[] { 0, 1, 2 }.Select(i => GameObject.Find("Top Single Player/00000000" + i).transform.localPosition.x));
+    }
 }
