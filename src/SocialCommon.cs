@@ -212,11 +212,12 @@ public class SocialCommon
 		Texture2D screenShot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
 		cam.Render();
 		// Reading the pixels waits for the end of the frame, after rendering is done. The camera
-		// is released and the render texture is destroyed before the callback runs.
+		// is released and both textures are destroyed before the callback runs.
 		yield return new WaitForEndOfFrame();
 		RenderTexture.active = rt;
 		screenShot.ReadPixels(new Rect(0f, 0f, Screen.width, Screen.height), 0, 0);
 		byte[] pic = screenShot.EncodeToPNG();
+		UnityEngine.Object.Destroy(screenShot);
 		cam.targetTexture = null;
 		RenderTexture.active = null;
 		UnityEngine.Object.Destroy(rt);
@@ -350,12 +351,12 @@ public class SocialCommon
 	}
 
 	/// <summary>
-	/// Uses level time, so a scene load during the delay restarts the countdown.
+	/// Uses time since startup, so a scene load during the delay does not stretch the countdown.
 	/// </summary>
 	private static IEnumerator _HideSpinner(float delay)
 	{
-		float t = Time.timeSinceLevelLoad;
-		while (Time.timeSinceLevelLoad - t < delay)
+		float t = Time.realtimeSinceStartup;
+		while (Time.realtimeSinceStartup - t < delay)
 		{
 			yield return 0;
 		}

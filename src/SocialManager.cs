@@ -245,11 +245,7 @@ public class SocialManager : BetterMonoBehaviour<SocialManager>
 	public void GetAndStoreTwitterData(string username)
 	{
 		TwitterManager.requestDidFinishEvent += GotMyTwitterData;
-		// This anonymous failure handler can never be removed, so every call adds one more.
-		TwitterManager.requestDidFailEvent += delegate(string obj)
-		{
-			Instance.Log("failed twitter login " + obj);
-		};
+		TwitterManager.requestDidFailEvent += FailedMyTwitterData;
 		Dictionary<string, string> parameters = null;
 		TwitterCombo.performRequest("GET", "/1.1/account/verify_credentials.json", parameters);
 	}
@@ -259,6 +255,7 @@ public class SocialManager : BetterMonoBehaviour<SocialManager>
 		// Unsubscribes on the first response so this handler does not also swallow later Twitter
 		// requests, such as the friend list.
 		TwitterManager.requestDidFinishEvent -= GotMyTwitterData;
+		TwitterManager.requestDidFailEvent -= FailedMyTwitterData;
 		if (obj != null)
 		{
 			JSONNode j = JSON.Parse(obj.ToString());
@@ -316,6 +313,14 @@ public class SocialManager : BetterMonoBehaviour<SocialManager>
 				}
 			});
 		}
+	}
+
+	// A failed request unsubscribes both handlers, so a later response is not taken as the profile.
+	private void FailedMyTwitterData(string obj)
+	{
+		TwitterManager.requestDidFinishEvent -= GotMyTwitterData;
+		TwitterManager.requestDidFailEvent -= FailedMyTwitterData;
+		Instance.Log("failed twitter login " + obj);
 	}
 
 	public void GotMyGoogleData(string id, string name, string pic)
@@ -382,6 +387,7 @@ public class SocialManager : BetterMonoBehaviour<SocialManager>
 			{
 				Instance.LoadedFriends[j] = false;
 			}
+			bds.Clear();
 			App42Manager.Buddies.Clear();
 			App42Manager.LoadBuddies();
 		}
@@ -425,6 +431,7 @@ public class SocialManager : BetterMonoBehaviour<SocialManager>
 				// The array is reset before the first page so that pages from an earlier load are
 				// not counted twice.
 				twitterJSON = new JSONArray();
+				TwitterManager.requestDidFinishEvent -= GotTwitterString;
 				TwitterManager.requestDidFinishEvent += GotTwitterString;
 				TwitterCombo.performRequest("GET", "/1.1/friends/list.json", parameters);
 			}
@@ -438,6 +445,7 @@ public class SocialManager : BetterMonoBehaviour<SocialManager>
 					parameters2.Add("skip_status", "true");
 					parameters2.Add("count", "200");
 					twitterJSON = new JSONArray();
+					TwitterManager.requestDidFinishEvent -= GotTwitterString;
 					TwitterManager.requestDidFinishEvent += GotTwitterString;
 					TwitterCombo.performRequest("GET", "/1.1/friends/list.json", parameters2);
 				}, true);
@@ -468,6 +476,12 @@ public class SocialManager : BetterMonoBehaviour<SocialManager>
 			JSONNode j = JSON.Parse(result.Text);
 			StartCoroutine(_GotFBString(j));
 		}
+		// A failed request is no longer pending either; Facebook stays unloaded for the next load.
+		else if (--socialNetworks == 0)
+		{
+			GotBuddies = true;
+			RefreshBuddies(bds);
+		}
 	}
 
 	private IEnumerator _GotFBString(JSONNode json)
@@ -486,7 +500,8 @@ public class SocialManager : BetterMonoBehaviour<SocialManager>
 			bds.Add(new SocialProfile(SocialNetwork.Facebook, j2["id"].Value, j2["name"].Value, j2["picture"]["data"]["url"].Value));
 		}
 		// The last pending network to finish sends the merged list to the backend. If this
-		// decrement never reaches zero, for example after a failed request, the spinner stays up.
+		// decrement never reaches zero, for example after a request that never answers, the spinner
+		// stays up.
 		if (--socialNetworks == 0)
 		{
 			GotBuddies = true;
@@ -517,12 +532,14 @@ public class SocialManager : BetterMonoBehaviour<SocialManager>
 		}
 		// A nonzero next_cursor means Twitter has more pages. The next page re-enters this method
 		// through the same requestDidFinishEvent handler, accumulating into twitterJSON until the
-		// cursor is 0. AsInt is used for the cursor value.
-		if (json["next_cursor"].AsInt != 0)
+		// cursor is 0. The cursor is a 64-bit value.
+		long cursor;
+		long.TryParse(json["next_cursor"].Value, out cursor);
+		if (cursor != 0)
 		{
 			Dictionary<string, string> par = new Dictionary<string, string>();
 			par.Add("user_id", TwitterID);
-			par.Add("cursor", string.Empty + json["next_cursor"].AsInt);
+			par.Add("cursor", string.Empty + cursor);
 			par.Add("include_user_entities", "false");
 			par.Add("count", "200");
 			par.Add("skip_status", "true");

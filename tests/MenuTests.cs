@@ -335,4 +335,21 @@ public class MenuTests
         Assert.Equal(4.444f, go.transform.position.x, 2);
         Assert.Equal(3.16f, go.transform.localScale.x, 2);
     }
+
+    // A Twitter profile request that fails leaves the next answer, the friend list, alone.
+    [Fact]
+    public void FailedTwitterProfileRequestDoesNotTakeTheFriendListAsTheProfile()
+    {
+        Start(online: true);
+        Tap("Settings");
+        Frames(1f);
+        Tap("General", "Sync/Twitter");
+        Assert.Equal("mario", SocialManager.TwitterID);
+        TwitterCombo.logout();
+        SocialManager.Instance.GetAndStoreTwitterData("mario");
+        SocialManager.Instance.LoadBuddies(true, true);
+        Frames(1.5f);
+        Assert.True(TwitterCombo.isLoggedIn());
+        Assert.Equal("mario", SocialManager.TwitterID);
+    }
 }
