@@ -433,6 +433,8 @@ public class SocialManager : BetterMonoBehaviour<SocialManager>
 				twitterJSON = new JSONArray();
 				TwitterManager.requestDidFinishEvent -= GotTwitterString;
 				TwitterManager.requestDidFinishEvent += GotTwitterString;
+				TwitterManager.requestDidFailEvent -= FailedTwitterString;
+				TwitterManager.requestDidFailEvent += FailedTwitterString;
 				TwitterCombo.performRequest("GET", "/1.1/friends/list.json", parameters);
 			}
 			else
@@ -447,6 +449,8 @@ public class SocialManager : BetterMonoBehaviour<SocialManager>
 					twitterJSON = new JSONArray();
 					TwitterManager.requestDidFinishEvent -= GotTwitterString;
 					TwitterManager.requestDidFinishEvent += GotTwitterString;
+					TwitterManager.requestDidFailEvent -= FailedTwitterString;
+					TwitterManager.requestDidFailEvent += FailedTwitterString;
 					TwitterCombo.performRequest("GET", "/1.1/friends/list.json", parameters2);
 				}, true);
 			}
@@ -519,6 +523,19 @@ public class SocialManager : BetterMonoBehaviour<SocialManager>
 		}
 	}
 
+	// A failed page ends the Twitter load as the last page does, but Twitter stays unloaded for the
+	// next load.
+	private void FailedTwitterString(string obj)
+	{
+		TwitterManager.requestDidFinishEvent -= GotTwitterString;
+		TwitterManager.requestDidFailEvent -= FailedTwitterString;
+		if (--socialNetworks == 0)
+		{
+			GotBuddies = true;
+			RefreshBuddies(bds);
+		}
+	}
+
 	private IEnumerator _GotTwitterString(JSONNode json)
 	{
 		while (wait)
@@ -553,6 +570,7 @@ public class SocialManager : BetterMonoBehaviour<SocialManager>
 			// The handler is removed only after the last page, because every page arrives through
 			// it.
 			TwitterManager.requestDidFinishEvent -= GotTwitterString;
+			TwitterManager.requestDidFailEvent -= FailedTwitterString;
 			Instance.LoadedFriends[2] = true;
 			foreach (JSONNode i in twitterJSON)
 			{
