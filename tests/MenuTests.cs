@@ -361,4 +361,21 @@ public class MenuTests
         App42Manager.SendPushInvite(App42Manager.MyUsername);
         Assert.Equal("Invito spedito", UIElements.Toasts[0].text);
     }
+
+    // A Twitter profile request that fails leaves the next answer, the friend list, alone.
+    [Fact]
+    public void FailedTwitterProfileRequestDoesNotTakeTheFriendListAsTheProfile()
+    {
+        Start(online: true);
+        Tap("Settings");
+        Frames(1f);
+        Tap("General", "Sync/Twitter");
+        Assert.Equal("mario", SocialManager.TwitterID);
+        TwitterCombo.logout();
+        SocialManager.Instance.GetAndStoreTwitterData("mario");
+        SocialManager.Instance.LoadBuddies(true, true);
+        Frames(1.5f);
+        Assert.True(TwitterCombo.isLoggedIn());
+        Assert.Equal("mario", SocialManager.TwitterID);
+    }
 }
