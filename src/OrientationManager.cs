@@ -77,7 +77,7 @@ public class OrientationManager : BetterMonoBehaviour<OrientationManager>
         {
             UIPanel landscape = Landscapes[i];
 
-            if (Mathf.Approximately(aspectRatio, (4f / 3f)) || Mathf.Approximately(aspectRatio, (3f / 4f)))
+            if (Mathf.Approximately(aspectRatio, (float)Math.Round(4f / 3f, 2)) || Mathf.Approximately(aspectRatio, (float)Math.Round(3f / 4f, 2)))
             {
                 if (landscape.tag.Equals("4_3"))
                 {

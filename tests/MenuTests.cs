@@ -335,4 +335,21 @@ public class MenuTests
         Assert.Equal(4.444f, go.transform.position.x, 2);
         Assert.Equal(3.16f, go.transform.localScale.x, 2);
     }
+
+    [Fact]
+    public void FourThirdsScreenKeepsOnlyTheFourThirdsLandscapeLayouts()
+    {
+        Start();
+        (Screen.width, Screen.height) = (1024, 768);
+        GameObject go = new GameObject("4_3 Orientation Manager");
+        go.SetActive(false);
+        OrientationManager orientation = go.AddComponent<OrientationManager>();
+        (orientation.PortraitContainer, orientation.LandscapeContainer) = (go.AddComponent<UIWidget>(), go.AddComponent<UIWidget>());
+        UIPanel wide = new GameObject("16_9 Layout").AddComponent<UIPanel>(), square = new GameObject("4_3 Layout").AddComponent<UIPanel>();
+        (wide.gameObject.tag, square.gameObject.tag) = ("16_9", "4_3");
+        orientation.Landscapes = new System.Collections.Generic.List<UIPanel> { wide, square };
+        go.SetActive(true);
+        (Screen.width, Screen.height) = (1280, 720);
+        Assert.Equal(new[] { square }, orientation.Landscapes);
+    }
 }
