@@ -102,7 +102,7 @@ namespace Host
             List<UIDragScrollView> drags = new List<UIDragScrollView>();
             StatsPage(horizontal, "Single Player", drags, "2p_handsPlayed", "2p_handsWon", "2p_setteEMezzo", "2p_sballato", "4p_handsWon", "4p_setteEMezzo", "4p_sballato");
             StatsPage(horizontal, "Multiplayer", drags, "2p_handsWon", "2p_setteEMezzo", "2p_sballato");
-            StatsPage(horizontal, "Bluetooth", drags, "2p_handsWon", "2p_setteEMezzo", "2p_sballato", "3p_handsWon", "3p_setteEMezzo", "3p_sballato", "4p_setteEMezzo", "4p_sballato");
+            StatsPage(horizontal, "Bluetooth", drags, "2p_handsWon", "2p_setteEMezzo", "2p_sballato", "3p_handsWon", "3p_setteEMezzo", "3p_sballato", "4p_handsWon", "4p_setteEMezzo", "4p_sballato");
             drag.drags = drags.ToArray();
             OnEntrance(screen, screen.AddComponent<StatisticsUI>(), "Reset", "Fill");
         }

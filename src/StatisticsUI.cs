@@ -249,9 +249,7 @@ public class StatisticsUI : MonoBehaviour
         SballatoBluetooth3pPercent = sub.Find("Percent").GetComponent<UILabel>();
         SballatoBluetooth3pBar = sub.Find("Bar").GetComponent<UIProgressBar>();
 
-        // The 4-player wins widgets are looked up under the "3p_handsWon" node, so they are the
-        // same objects as the 3-player ones assigned just above.
-        sub = main.Find("3p_handsWon");
+        sub = main.Find("4p_handsWon");
         Bluetooth4pWins = sub.Find("Total").GetComponent<UILabel>();
         Bluetooth4pWinsPercent = sub.Find("Percent").GetComponent<UILabel>();
         Bluetooth4pWinsBar = sub.Find("Bar").GetComponent<UIProgressBar>();

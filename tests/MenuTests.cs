@@ -352,4 +352,16 @@ public class MenuTests
         (Screen.width, Screen.height) = (1280, 720);
         Assert.Equal(new[] { square }, orientation.Landscapes);
     }
+
+    [Fact]
+    public void StatisticsScreenShowsTheWirelessWinsOfEachTableSize()
+    {
+        Start();
+        (StatisticsManager.MyStatistics.BTPlayed3p, StatisticsManager.MyStatistics.BTWins3p) = (4, 3);
+        (StatisticsManager.MyStatistics.BTPlayed4p, StatisticsManager.MyStatistics.BTWins4p) = (4, 1);
+        Tap("Button_Statistics");
+        Frames(3f);
+        Assert.Equal("3 75% 1 25%", string.Join(" ", Text("Bluetooth/Scroll View/Stats/3p_handsWon/Total"), Text("Bluetooth/Scroll View/Stats/3p_handsWon/Percent"),
+            Text("Bluetooth/Scroll View/Stats/4p_handsWon/Total"), Text("Bluetooth/Scroll View/Stats/4p_handsWon/Percent")));
+    }
 }
