@@ -114,7 +114,6 @@ public class OptimizedPlayTween : MonoBehaviour
 				if (!NGUITools.GetActive(mObjects[i]))
 				{
 					mObjects.RemoveAt(i);
-					mActive--;
 					OnFinished();
 				}
 			}	
@@ -189,6 +188,8 @@ public class OptimizedPlayTween : MonoBehaviour
 
 	void OnFinished ()
 	{
+		// A finished tween's object is no longer watched, so turning it off later counts nothing.
+		if (UITweener.current != null) mObjects.Remove(UITweener.current.gameObject);
 		if (--mActive == 0 && current == null)
 		{
 			current = this;

@@ -200,6 +200,40 @@ public class EffectsTests
     }
 
     [Fact]
+    public void OptimizedPlayTweenCountsEachTweenOnceWhenItsObjectIsOffAndWaitsForTheOthers()
+    {
+        EngineLoop.Reset();
+        GameObject camera = new GameObject("Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        camera.AddComponent<UICamera>();
+        GameObject menu = new GameObject("Menu"), hidden = new GameObject("Portrait");
+        hidden.transform.parent = menu.transform;
+        OptimizedPlayTween play = menu.AddComponent<OptimizedPlayTween>();
+        play.includeChildren = true;
+        play.tweenGroup = 1;
+        Tween(hidden, 1, 0.2f);
+        TweenPosition quick = Tween(menu, 1, 0.1f);
+        Tween(menu, 1, 0.4f);
+        hidden.SetActive(false);
+        int finished = 0;
+        play.onFinished.Add(new EventDelegate(() => finished++));
+        EngineLoop.Step(0.02f);
+
+        // One tween sits under an inactive panel; another ends and its object is then turned off.
+        play.Play(true);
+        EngineLoop.Step(0.02f);
+        EngineLoop.Step(0.02f);
+        Assert.Equal((0, 2), (finished, play.ActiveAnimations));
+        for (int i = 0; i < 6; i++) EngineLoop.Step(0.02f);
+        quick.gameObject.SetActive(false);
+        EngineLoop.Step(0.02f);
+        Assert.Equal((0, 1), (finished, play.ActiveAnimations));
+        for (int i = 0; i < 15; i++) EngineLoop.Step(0.02f);
+        Assert.Equal((1, 0), (finished, play.ActiveAnimations));
+    }
+
+    [Fact]
     public void TweenColliderEnablesTheColliderOnceTheTweenLeavesItsStart()
     {
         EngineLoop.Reset();
