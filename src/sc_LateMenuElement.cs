@@ -27,6 +27,7 @@ public class sc_LateMenuElement : MonoBehaviour
 		UICamera uiCamera;
 
 		TweenPosition startedAnimation;
+		int startedAnimations;
 
 		List<Transform> objs = new List<Transform> ();
 
@@ -100,7 +101,8 @@ public class sc_LateMenuElement : MonoBehaviour
 				for (int i = 0; i < objs.Count; i++) {
 					
 
-						if (objs [i].GetComponent<TweenPosition> () != null) {
+						// A copy left on the hidden panel never plays, so it is not started.
+						if (objs [i].gameObject.activeInHierarchy && objs [i].GetComponent<TweenPosition> () != null) {
 								// Each menu element has its own tween group: Settings 103,
 								// Statistics 106, Achievements 107, Leaderboards 108, Info 109.
 								int targetAnimationGroup = 100;
@@ -126,13 +128,14 @@ public class sc_LateMenuElement : MonoBehaviour
 								foreach (var anim in anims) {
 										if(anim.tweenGroup == targetAnimationGroup)
 										{
-												// Input is blocked while the tween plays and
-												// restored when it finishes.
+												// Input is blocked while the tweens play and
+												// restored when the last one finishes.
 												uiCamera.eventReceiverMask = ((LayerMask)0);
 												startedAnimation = anim;
-												EventDelegate.Add (anim.onFinished, OnAnimationFinished);
+												EventDelegate.Add (anim.onFinished, OnAnimationFinished, true);
 												anim.Play();
 												ActiveLateAnimations++;
+												startedAnimations++;
 												break;
 										}
 								}
@@ -143,10 +146,12 @@ public class sc_LateMenuElement : MonoBehaviour
 
 		void OnAnimationFinished ()
 		{
+				ActiveLateAnimations--;
+				if (--startedAnimations > 0)
+						return;
 				// Restores the event mask to layers 9, 10 and 11 (3584 = 512 + 1024 + 2048).
 				uiCamera.eventReceiverMask = 3584;
 				EventDelegate.Remove (startedAnimation.onFinished, OnAnimationFinished);
-				ActiveLateAnimations--;
 				Destroy (this.gameObject);
 		}
 }

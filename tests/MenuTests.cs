@@ -364,4 +364,16 @@ public class MenuTests
         Assert.Equal("3 75% 1 25%", string.Join(" ", Text("Bluetooth/Scroll View/Stats/3p_handsWon/Total"), Text("Bluetooth/Scroll View/Stats/3p_handsWon/Percent"),
             Text("Bluetooth/Scroll View/Stats/4p_handsWon/Total"), Text("Bluetooth/Scroll View/Stats/4p_handsWon/Percent")));
     }
+
+    [Fact]
+    public void LatePageCountsItsEntranceTweensBackToNone()
+    {
+        sc_LateMenuElement.ActiveLateAnimations = 0;
+        Start();
+        Tap("Settings");
+        Frames(1f);
+        Assert.NotNull(Find("Main Menu/Settings"));
+        Assert.Null(Find("Late Settings"));
+        Assert.Equal(0, sc_LateMenuElement.ActiveLateAnimations);
+    }
 }
