@@ -182,11 +182,18 @@ public class sc_Anchor : MonoBehaviour {
 	void OnEnable()
 	{
 		// Subscribing and unsubscribing in pairs keeps a disabled anchor from being moved by
-		// resolution events.
+		// resolution events, except one that runs only once: it turns itself off after the first
+		// frame and follows resolution events until it is destroyed.
 		screenResManager.OnResChange += FixPosition;
 	}
 	
 	void OnDisable()
+	{
+		if(!runOnlyOnce)
+			screenResManager.OnResChange -= FixPosition;
+	}
+	
+	void OnDestroy()
 	{
 		screenResManager.OnResChange -= FixPosition;
 	}

@@ -48,7 +48,7 @@ public class sc_Stretcher : MonoBehaviour {
 		
 		
 		originalScale = transform.localScale;
-		// Zero-height bounds make this ratio infinite or NaN, which the Height mode then uses.
+		// Zero-height bounds make this ratio infinite or NaN.
 		originalAspectRatio = originalBounds.size.x / originalBounds.size.y;
 		
 		screenResManager.OnResChange += FixScale;
@@ -102,11 +102,10 @@ public class sc_Stretcher : MonoBehaviour {
 				originalScale.y * scaleX,
 				transform.localScale.z);
 			break;
-			// Height mode keeps the original aspect by deriving X from Y and the original bounds
-			// ratio.
+			// Height mode keeps the original aspect by scaling X by the same factor as Y.
 			case SizeReference.Height:
 			transform.localScale = new Vector3(
-				originalScale.y * scaleY * originalAspectRatio,
+				originalScale.x * scaleY,
 				originalScale.y * scaleY,
 				transform.localScale.z);
 			break;

@@ -376,4 +376,31 @@ public class MenuTests
         Assert.Null(Find("Late Settings"));
         Assert.Equal(0, sc_LateMenuElement.ActiveLateAnimations);
     }
+
+    [Fact]
+    public void RunOnceAnchorFollowsLaterResolutionChangesAndHeightStretchKeepsTheShape()
+    {
+        EngineLoop.Reset();
+        (Screen.width, Screen.height) = (720, 1280);
+        GameObject root = new GameObject("Layout");
+        root.SetActive(false);
+        root.tag = "MainCamera";
+        root.AddComponent<Camera>();
+        sc_ScreenResManager screen = root.AddComponent<sc_ScreenResManager>();
+        (screen.workingScreenAspectRatio, screen.anchors, screen.stretchers) = (new Vector2(9f, 16f), new UIAnchor[0], new UIStretch[0]);
+        GameObject go = new GameObject("Wide Sprite");
+        go.transform.parent = root.transform;
+        go.transform.position = new Vector3(1.40625f, 2.5f, 0f);
+        go.AddComponent<SpriteRenderer>().sprite = new Sprite { bounds = new Bounds(Vector3.zero, new Vector3(2f, 1f, 1f)) };
+        go.AddComponent<sc_Anchor>().screenResManager = screen;
+        sc_Stretcher stretcher = go.AddComponent<sc_Stretcher>();
+        (stretcher.screenResManager, stretcher.basedOn) = (screen, sc_Stretcher.SizeReference.Height);
+        root.SetActive(true);
+        EngineLoop.Step(0.02f);
+        (Screen.width, Screen.height) = (1280, 720);
+        EngineLoop.Step(0.02f);
+        EngineLoop.Step(0.02f);
+        Assert.Equal(4.444f, go.transform.position.x, 2);
+        Assert.Equal(go.transform.localScale.y, go.transform.localScale.x, 3);
+    }
 }
