@@ -74,11 +74,11 @@ public class BouncyRotation : MonoBehaviour {
                 switch (i)
                 {
                     case 0:
-                        if (rotationAmount_degrees.x > 0)
+                        if (rotationAmount_degrees.x != 0)
                         {
-                            bouncyFloat[i].Speed = speed.x / rotationAmount_degrees.x;
-                            bouncyFloat[i].FinalBounceSpeed = (speed.x / rotationAmount_degrees.x)*2.2f;
-                            bouncyFloat[i].InitialBounceSpeed = (speed.x / rotationAmount_degrees.x) * 2.2f;
+                            bouncyFloat[i].Speed = speed.x / Mathf.Abs(rotationAmount_degrees.x);
+                            bouncyFloat[i].FinalBounceSpeed = (speed.x / Mathf.Abs(rotationAmount_degrees.x))*2.2f;
+                            bouncyFloat[i].InitialBounceSpeed = (speed.x / Mathf.Abs(rotationAmount_degrees.x)) * 2.2f;
                         }
                         else
                         {
@@ -88,11 +88,11 @@ public class BouncyRotation : MonoBehaviour {
                         }
                         break;
                     case 1:
-                        if (rotationAmount_degrees.y > 0)
+                        if (rotationAmount_degrees.y != 0)
                         {
-                            bouncyFloat[i].Speed = speed.y / rotationAmount_degrees.y;
-                            bouncyFloat[i].FinalBounceSpeed = (speed.y / rotationAmount_degrees.y) * 2.2f;
-                            bouncyFloat[i].InitialBounceSpeed = (speed.y / rotationAmount_degrees.y) * 2.2f;
+                            bouncyFloat[i].Speed = speed.y / Mathf.Abs(rotationAmount_degrees.y);
+                            bouncyFloat[i].FinalBounceSpeed = (speed.y / Mathf.Abs(rotationAmount_degrees.y)) * 2.2f;
+                            bouncyFloat[i].InitialBounceSpeed = (speed.y / Mathf.Abs(rotationAmount_degrees.y)) * 2.2f;
                         }
                         else
                         {
@@ -102,11 +102,11 @@ public class BouncyRotation : MonoBehaviour {
                         }
                         break;
                     case 2:
-                        if (rotationAmount_degrees.z > 0)
+                        if (rotationAmount_degrees.z != 0)
                         {
-                            bouncyFloat[i].Speed = speed.z / rotationAmount_degrees.z;
-                            bouncyFloat[i].FinalBounceSpeed = (speed.z / rotationAmount_degrees.z) * 2.2f;
-                            bouncyFloat[i].InitialBounceSpeed = (speed.z / rotationAmount_degrees.z) * 2.2f;
+                            bouncyFloat[i].Speed = speed.z / Mathf.Abs(rotationAmount_degrees.z);
+                            bouncyFloat[i].FinalBounceSpeed = (speed.z / Mathf.Abs(rotationAmount_degrees.z)) * 2.2f;
+                            bouncyFloat[i].InitialBounceSpeed = (speed.z / Mathf.Abs(rotationAmount_degrees.z)) * 2.2f;
                         }
                         else
                         {

@@ -85,6 +85,23 @@ public class EffectsTests
     }
 
     [Fact]
+    public void BouncyRotationTurnsBackForANegativeAmountAndEndsTheSyncedShot()
+    {
+        EngineLoop.Reset();
+        GameObject obj = new GameObject("Arrow");
+        obj.SetActive(false);
+        BouncyRotation rotation = obj.AddComponent<BouncyRotation>();
+        rotation.rotationAmount_degrees = new Vector3(0f, 0f, -45f);
+        rotation.speed = new Vector3(0f, 0f, 90f);
+        rotation.bounceSize = 0f;
+        rotation.loop = BouncyRotation.Loop.OneShotAndDestroy;
+        obj.SetActive(true);
+        FixedFrames(obj, 40);
+        Assert.Equal(315f, obj.transform.eulerAngles.z, 0.01f);
+        Assert.True(obj.GetComponent<BouncyRotation>() == null);
+    }
+
+    [Fact]
     public void LerperWaitsItsDelayThenReachesTheTargetAndFiresItsEventOnce()
     {
         EngineLoop.Reset();
