@@ -48,9 +48,9 @@ public class sc_ContinuosRotation : MonoBehaviour
 				speedDecay *= 1.01f;
 
 				if (timer > duration || speed <= initialSpeed * 0.02f) {
-						// Disables only when the quaternion's z component lies within this band,
-						// which can let it keep spinning past the stop condition.
-						if (transform.rotation.z <= 4 && transform.rotation.z >= -4)
+						// Disables only within 4 degrees of zero rotation, so it keeps spinning
+						// past the stop condition until it gets there.
+						if (transform.eulerAngles.z <= 4 || transform.eulerAngles.z >= 356)
 								enabled = false;
 				}
 

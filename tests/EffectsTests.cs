@@ -150,6 +150,20 @@ public class EffectsTests
     }
 
     [Fact]
+    public void ContinuousRotationPastItsTimeStopsNearZeroRotation()
+    {
+        EngineLoop.Reset();
+        GameObject star = new GameObject("icon_star");
+        sc_ContinuosRotation rotation = star.AddComponent<sc_ContinuosRotation>();
+        (rotation.speed, rotation.duration) = (90f, 1f);
+        for (int i = 0; i < 20; i++) EngineLoop.Step(0.1f);
+        Assert.True(rotation.enabled);
+        for (int i = 0; i < 30; i++) EngineLoop.Step(0.1f);
+        Assert.False(rotation.enabled);
+        Assert.True(star.transform.eulerAngles.z < 4f || star.transform.eulerAngles.z > 356f);
+    }
+
+    [Fact]
     public void ToastShrinksFadingWithItsScaleThenIsDestroyed()
     {
         EngineLoop.Reset();
