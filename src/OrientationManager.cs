@@ -106,8 +106,8 @@ public class OrientationManager : BetterMonoBehaviour<OrientationManager>
         LandscapeHeader = UIElements.UIRoot.Find("UI").Find(UIElements.Landscape).Find("Main Menu").Find("Header").GetComponent<UISprite>();
 
         // Banner pixels over Screen.height give the share of the screen the banner covers, scaled
-        // to the virtual height. A 105 px banner on a 1920 px screen takes 70 of 1280, leaving
-        // 1210.
+        // to the virtual height. A 104 px banner on a 1920 px screen takes about 69 of 1280,
+        // leaving 1210.
         PortraitContainer.SetDimensions((int)ScreenHelper.ScreenWidth, (int)(ScreenHelper.ScreenHeight - ((ScreenHelper.GetBannerHeight(ScreenHelper.ScreenOrientation.Portrait) / Screen.height) * ScreenHelper.ScreenHeight)));
         float height;
 
@@ -128,7 +128,6 @@ public class OrientationManager : BetterMonoBehaviour<OrientationManager>
         }
 
 
-        LandscapeContainer.SetDimensions(Mathf.RoundToInt(ScreenHelper.ScreenHeight / ScreenHelper.AspectRatio), (int)(ScreenHelper.ScreenHeight - height));
         foreach(UIPanel panel in OrientationManager.Instance.Landscapes)
         {
             foreach (UIPanel child in panel.GetComponentsInChildren<UIPanel>())

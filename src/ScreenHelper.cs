@@ -86,9 +86,8 @@ public class ScreenHelper
 
     public static int DpToPixel(float dp)
     {
-        // Adds half a pixel before rounding up, so 52 dp gives 53 px at 160 dpi and 105 px at 320
-        // dpi.
-        return Mathf.CeilToInt(dp * Scale + 0.5f);
+        // Rounds to the nearest pixel, so 52 dp gives 52 px at 160 dpi and 104 px at 320 dpi.
+        return Mathf.FloorToInt(dp * Scale + 0.5f);
     }
 
     public static float GetBannerHeight(ScreenOrientation orientation)

@@ -387,9 +387,8 @@ public class UIElements
         {
             if (_PopupsTween == null)
             {
-                // Unlike Popups, this ignores UIManager.gameLoaded, so both can resolve to
-                // different roots while the game is not marked loaded but MainGame exists.
-                if (GameObject.Find("MainGame") == null) _PopupsTween = UIRoot.Find("Popups").GetComponent<OptimizedPlayTween>();
+                // Same root as Popups: the local one until the game is loaded and MainGame exists.
+                if (!UIManager.gameLoaded || GameObject.Find("MainGame") == null) _PopupsTween = UIRoot.Find("Popups").GetComponent<OptimizedPlayTween>();
                 else _PopupsTween = GameObject.Find("MainGame").transform.Find("MainInside").Find("UI Root").Find("Popups").GetComponent<OptimizedPlayTween>();
             }
 

@@ -185,7 +185,7 @@ public class sc_ScreenResManager : MonoBehaviour {
 		{
 			Gizmos.color = Color.green ;
 			float height = (Camera.main.ViewportToWorldPoint(new Vector3(0,1,Camera.main.transform.position.z)) - Camera.main.ViewportToWorldPoint(new Vector3(0,0,Camera.main.transform.position.z))).magnitude;
-			float ratio = Camera.main.pixelWidth/Camera.main.pixelHeight;
+			float ratio = (float)Camera.main.pixelWidth/Camera.main.pixelHeight;
 			
 			float width = height*ratio;
 			
