@@ -42,9 +42,9 @@ public class AchievementsUI : MonoBehaviour {
 			UpdateName(i);
 		}
 
-		// A new handler is added on every call, so repeated calls stack up several ResetPosition
-		// callbacks on the grid.
-		grid.onReposition += delegate {
+		// The handler replaces any earlier one, so repeated calls keep one ResetPosition callback
+		// on the grid.
+		grid.onReposition = delegate {
 			scrollview.ResetPosition();
 		};
 

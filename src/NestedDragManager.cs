@@ -73,6 +73,7 @@ public class NestedDragManager : MonoBehaviour {
 		center.nextPageThreshold = mainGrid.cellWidth/switchFactor;
 
 		mainGrid.onReposition+=delegate {						
+			center.onCenter-=OnCenter;
 			center.onCenter+=OnCenter;
 			enableMain = true;
 			center.CenterOn(scrollviewsO[0].transform);

@@ -1565,10 +1565,10 @@ public class UIManager : BetterMonoBehaviour<UIManager> {
 
 	private List<UITweener> GetEntranceTweeners(Transform element) {
 		Transform t = element;
-		// Walks up the parent chain until the root and stops early only when the parent is
-		// missing; the entrance tweeners are then gathered from everything under the transform it
+		// Walks up the parent chain to the Portrait or Landscape node (or the root when there is
+		// none); the entrance tweeners are then gathered from everything under the transform it
 		// stops on.
-		while(!t.name.Equals(UIManager.PORTRAIT) || !t.name.Equals(UIManager.LANDSCAPE)) {
+		while(!t.name.Equals(UIManager.PORTRAIT) && !t.name.Equals(UIManager.LANDSCAPE)) {
 			if(t.parent != null) {
 				t = t.parent;
 			}
