@@ -18,17 +18,18 @@ public class PushableButton : BetterMonoBehaviour<PushableButton> {
 		}
 	}
 
-	private bool forced;
+	private bool forced, held;
 	public void ForcePress(bool value)
 	{
 		if (forced!=value) {
 			forced = value;
-			if (forced)
+			// A button held down already carries the offset.
+			if (forced && !held)
 			{
 				foreach(var a in transforms)
 					a.localPosition += offset;
 			}
-			else
+			else if (!held)
 			{
 				foreach(var a in transforms)
 					a.localPosition -= offset;
@@ -38,6 +39,7 @@ public class PushableButton : BetterMonoBehaviour<PushableButton> {
 
 	public void OnPress(bool pressed)
 	{
+		held = pressed;
 		if (!forced) {
 			if (pressed)
 			{

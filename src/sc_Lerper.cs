@@ -103,9 +103,14 @@ public class sc_Lerper : MonoBehaviour {
 	public void Go(Transform targetPos, Vector3 offset,float delay, float speed)
 	{
 		// Returns without re-enabling when already at the target, so no animation or callback
-		// runs.
+		// runs; the target is kept and the move counts as finished.
 		if(transform.position == targetPos.position + offset)
+		{
+			targetTransform = targetPos;
+			this.offset = offset;
+			progress_ = 1;
 			return;
+		}
 		
 		startingPos = transform.position;
 		startingRot = transform.rotation;

@@ -28,6 +28,13 @@ public class sc_SpriteToScreenSize : MonoBehaviour {
 		screenResManager.OnResChange -= Resize;	
 	}
 	
+	// A run-once sprite turns itself off inside OnEnable before subscribing, so it stays
+	// subscribed until it is destroyed.
+	void OnDestroy()
+	{
+		screenResManager.OnResChange -= Resize;
+	}
+	
 	void Start () 
 	{
 		

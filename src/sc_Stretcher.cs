@@ -120,6 +120,11 @@ public class sc_Stretcher : MonoBehaviour {
 		
 	}
 	
+	void OnDestroy()
+	{
+		screenResManager.OnResChange -= FixScale;
+	}
+	
 	public bool HasBounds(out Bounds bounds)
 	{
 		if(GetComponent<Collider2D>() != null || GetComponent<SpriteRenderer>() != null)
