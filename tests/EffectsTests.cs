@@ -85,6 +85,23 @@ public class EffectsTests
     }
 
     [Fact]
+    public void BouncyRotationTurnsBackForANegativeAmountAndEndsTheSyncedShot()
+    {
+        EngineLoop.Reset();
+        GameObject obj = new GameObject("Arrow");
+        obj.SetActive(false);
+        BouncyRotation rotation = obj.AddComponent<BouncyRotation>();
+        rotation.rotationAmount_degrees = new Vector3(0f, 0f, -45f);
+        rotation.speed = new Vector3(0f, 0f, 90f);
+        rotation.bounceSize = 0f;
+        rotation.loop = BouncyRotation.Loop.OneShotAndDestroy;
+        obj.SetActive(true);
+        FixedFrames(obj, 40);
+        Assert.Equal(315f, obj.transform.eulerAngles.z, 0.01f);
+        Assert.True(obj.GetComponent<BouncyRotation>() == null);
+    }
+
+    [Fact]
     public void LerperWaitsItsDelayThenReachesTheTargetAndFiresItsEventOnce()
     {
         EngineLoop.Reset();
@@ -130,6 +147,20 @@ public class EffectsTests
         spinner.Show("Connecting...");
         Assert.True(popup.activeSelf);
         Assert.Equal("Connecting...", spinner.messageLabel.text);
+    }
+
+    [Fact]
+    public void ContinuousRotationPastItsTimeStopsNearZeroRotation()
+    {
+        EngineLoop.Reset();
+        GameObject star = new GameObject("icon_star");
+        sc_ContinuosRotation rotation = star.AddComponent<sc_ContinuosRotation>();
+        (rotation.speed, rotation.duration) = (90f, 1f);
+        for (int i = 0; i < 20; i++) EngineLoop.Step(0.1f);
+        Assert.True(rotation.enabled);
+        for (int i = 0; i < 30; i++) EngineLoop.Step(0.1f);
+        Assert.False(rotation.enabled);
+        Assert.True(star.transform.eulerAngles.z < 4f || star.transform.eulerAngles.z > 356f);
     }
 
     [Fact]
@@ -197,6 +228,40 @@ public class EffectsTests
         Assert.Equal(Vector3.zero, slow.transform.localPosition);
         Assert.False(other.enabled);
         Assert.Equal(Vector3.zero, other.transform.localPosition);
+    }
+
+    [Fact]
+    public void OptimizedPlayTweenCountsEachTweenOnceWhenItsObjectIsOffAndWaitsForTheOthers()
+    {
+        EngineLoop.Reset();
+        GameObject camera = new GameObject("Camera");
+        camera.tag = "MainCamera";
+        camera.AddComponent<Camera>();
+        camera.AddComponent<UICamera>();
+        GameObject menu = new GameObject("Menu"), hidden = new GameObject("Portrait");
+        hidden.transform.parent = menu.transform;
+        OptimizedPlayTween play = menu.AddComponent<OptimizedPlayTween>();
+        play.includeChildren = true;
+        play.tweenGroup = 1;
+        Tween(hidden, 1, 0.2f);
+        TweenPosition quick = Tween(menu, 1, 0.1f);
+        Tween(menu, 1, 0.4f);
+        hidden.SetActive(false);
+        int finished = 0;
+        play.onFinished.Add(new EventDelegate(() => finished++));
+        EngineLoop.Step(0.02f);
+
+        // One tween sits under an inactive panel; another ends and its object is then turned off.
+        play.Play(true);
+        EngineLoop.Step(0.02f);
+        EngineLoop.Step(0.02f);
+        Assert.Equal((0, 2), (finished, play.ActiveAnimations));
+        for (int i = 0; i < 6; i++) EngineLoop.Step(0.02f);
+        quick.gameObject.SetActive(false);
+        EngineLoop.Step(0.02f);
+        Assert.Equal((0, 1), (finished, play.ActiveAnimations));
+        for (int i = 0; i < 15; i++) EngineLoop.Step(0.02f);
+        Assert.Equal((1, 0), (finished, play.ActiveAnimations));
     }
 
     [Fact]

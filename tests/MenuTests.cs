@@ -378,4 +378,72 @@ public class MenuTests
         Assert.True(TwitterCombo.isLoggedIn());
         Assert.Equal("mario", SocialManager.TwitterID);
     }
+
+    [Fact]
+    public void FourThirdsScreenKeepsOnlyTheFourThirdsLandscapeLayouts()
+    {
+        Start();
+        (Screen.width, Screen.height) = (1024, 768);
+        GameObject go = new GameObject("4_3 Orientation Manager");
+        go.SetActive(false);
+        OrientationManager orientation = go.AddComponent<OrientationManager>();
+        (orientation.PortraitContainer, orientation.LandscapeContainer) = (go.AddComponent<UIWidget>(), go.AddComponent<UIWidget>());
+        UIPanel wide = new GameObject("16_9 Layout").AddComponent<UIPanel>(), square = new GameObject("4_3 Layout").AddComponent<UIPanel>();
+        (wide.gameObject.tag, square.gameObject.tag) = ("16_9", "4_3");
+        orientation.Landscapes = new System.Collections.Generic.List<UIPanel> { wide, square };
+        go.SetActive(true);
+        (Screen.width, Screen.height) = (1280, 720);
+        Assert.Equal(new[] { square }, orientation.Landscapes);
+    }
+
+    [Fact]
+    public void StatisticsScreenShowsTheWirelessWinsOfEachTableSize()
+    {
+        Start();
+        (StatisticsManager.MyStatistics.BTPlayed3p, StatisticsManager.MyStatistics.BTWins3p) = (4, 3);
+        (StatisticsManager.MyStatistics.BTPlayed4p, StatisticsManager.MyStatistics.BTWins4p) = (4, 1);
+        Tap("Button_Statistics");
+        Frames(3f);
+        Assert.Equal("3 75% 1 25%", string.Join(" ", Text("Bluetooth/Scroll View/Stats/3p_handsWon/Total"), Text("Bluetooth/Scroll View/Stats/3p_handsWon/Percent"),
+            Text("Bluetooth/Scroll View/Stats/4p_handsWon/Total"), Text("Bluetooth/Scroll View/Stats/4p_handsWon/Percent")));
+    }
+
+    [Fact]
+    public void LatePageCountsItsEntranceTweensBackToNone()
+    {
+        sc_LateMenuElement.ActiveLateAnimations = 0;
+        Start();
+        Tap("Settings");
+        Frames(1f);
+        Assert.NotNull(Find("Main Menu/Settings"));
+        Assert.Null(Find("Late Settings"));
+        Assert.Equal(0, sc_LateMenuElement.ActiveLateAnimations);
+    }
+
+    [Fact]
+    public void RunOnceAnchorFollowsLaterResolutionChangesAndHeightStretchKeepsTheShape()
+    {
+        EngineLoop.Reset();
+        (Screen.width, Screen.height) = (720, 1280);
+        GameObject root = new GameObject("Layout");
+        root.SetActive(false);
+        root.tag = "MainCamera";
+        root.AddComponent<Camera>();
+        sc_ScreenResManager screen = root.AddComponent<sc_ScreenResManager>();
+        (screen.workingScreenAspectRatio, screen.anchors, screen.stretchers) = (new Vector2(9f, 16f), new UIAnchor[0], new UIStretch[0]);
+        GameObject go = new GameObject("Wide Sprite");
+        go.transform.parent = root.transform;
+        go.transform.position = new Vector3(1.40625f, 2.5f, 0f);
+        go.AddComponent<SpriteRenderer>().sprite = new Sprite { bounds = new Bounds(Vector3.zero, new Vector3(2f, 1f, 1f)) };
+        go.AddComponent<sc_Anchor>().screenResManager = screen;
+        sc_Stretcher stretcher = go.AddComponent<sc_Stretcher>();
+        (stretcher.screenResManager, stretcher.basedOn) = (screen, sc_Stretcher.SizeReference.Height);
+        root.SetActive(true);
+        EngineLoop.Step(0.02f);
+        (Screen.width, Screen.height) = (1280, 720);
+        EngineLoop.Step(0.02f);
+        EngineLoop.Step(0.02f);
+        Assert.Equal(4.444f, go.transform.position.x, 2);
+        Assert.Equal(go.transform.localScale.y, go.transform.localScale.x, 3);
+    }
 }
