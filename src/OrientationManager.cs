@@ -128,6 +128,7 @@ public class OrientationManager : BetterMonoBehaviour<OrientationManager>
         }
 
 
+        LandscapeContainer.SetDimensions(Mathf.RoundToInt(ScreenHelper.ScreenHeight / ScreenHelper.AspectRatio), (int)(ScreenHelper.ScreenHeight - height));
         foreach(UIPanel panel in OrientationManager.Instance.Landscapes)
         {
             foreach (UIPanel child in panel.GetComponentsInChildren<UIPanel>())
