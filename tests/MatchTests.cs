@@ -310,7 +310,9 @@ public class MatchTests : IDisposable
     [Fact]
     public void AnOnlineHandCleanUpGivesTheDealToTheDealerTheServerNames()
     {
+        // Every player is dealt a Three, so no CPU player stakes enough to leave after one hand.
         StartMatch("2", () => Human);
+        Referee.deck.Reset(DeckID(5, 15, 25, 35));
         foreach (Player p in Players.players)
             p.onlineID = p.name;
         Player next = BeforeHuman;
