@@ -444,18 +444,24 @@ public class ProgressTests
         }
     }
 
+    // Players p0.. with scores 1000.. on the single-player board, whose screen is then opened.
+    static LeaderboardPanel OpenLeaderboardWith(int scores)
+    {
+        Start();
+        string board = AppData.Leaderboards.LEADERBOARD_SINGLE;
+        for (int i = 0; i < scores; i++)
+            App42API.BuildScoreBoardService().SaveUserScore(board, "p" + i, 1000 + i, null);
+        Tap("Button_Leaderboards");
+        Frames(3f);
+        return GameObject.Find(board).GetComponent<LeaderboardPanel>();
+    }
+
     // A mirror panel (AlsoFill) that was never shown is woken and filled with its panel, stays
     // armed for more scores on a second fill, and scrolls once shown.
     [Fact]
     public void LeaderboardMirrorNeverShownIsFilledAndScrollsOnceShown()
     {
-        Start();
-        string board = AppData.Leaderboards.LEADERBOARD_SINGLE;
-        for (int i = 0; i < 15; i++)
-            App42API.BuildScoreBoardService().SaveUserScore(board, "p" + i, 1000 + i, null);
-        Tap("Button_Leaderboards");
-        Frames(3f);
-        LeaderboardPanel panel = GameObject.Find(board).GetComponent<LeaderboardPanel>();
+        LeaderboardPanel panel = OpenLeaderboardWith(15);
         GameObject other = panel.transform.parent.Find(AppData.Leaderboards.LEADERBOARD_MULTI).gameObject;
         other.SetActive(false);
         LeaderboardPanel mirror = ((GameObject)Object.Instantiate(other)).GetComponent<LeaderboardPanel>();
@@ -478,13 +484,7 @@ public class ProgressTests
     [Fact]
     public void LeaderboardGridKeepsTheFirstPlaceInTheLeftColumn()
     {
-        Start();
-        string board = AppData.Leaderboards.LEADERBOARD_SINGLE;
-        for (int i = 0; i < 3; i++)
-            App42API.BuildScoreBoardService().SaveUserScore(board, "p" + i, 1000 + i, null);
-        Tap("Button_Leaderboards");
-        Frames(3f);
-        GameObject.Find(board).GetComponent<LeaderboardPanel>().disposition = LeaderboardPanel.Disposition.Grid;
+        OpenLeaderboardWith(3).disposition = LeaderboardPanel.Disposition.Grid;
         Tap("Leaderboards/Home", "Button_Leaderboards");
         Frames(3f);
         Assert.Equal(new[] { -342f, 342f, -342f }, new[] { 0, 1, 2 }.Select(i => GameObject.Find("Top Single Player/00000000" + i).transform.localPosition.x));
